@@ -8,7 +8,6 @@ using Obbera.UI;
 using Obbera.UI.Controls;
 using Obbera.DB;
 using Modul = Obbera.Modul;
-using Log = Obbera.DB.Log;
 
 namespace Obbera.Modul.Measurement
 {

@@ -9,7 +9,6 @@ using System.Globalization;
 using System.Resources;
 using System.Text;
 using System.Windows.Forms;
-using Infragistics.Shared;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinTabs;
@@ -637,7 +636,7 @@ namespace Obbera.Modul.Measurement
 				case Obbera.Instrument.Serviceability.NONE:
 					m_strServiceability = Localize.GetText( m_rm, "Serviceability.None" );
 					break;
-				case Obbera.Instrument.Serviceability.FULL:
+				case Obbera.Instrument.Serviceability.Full:
 					m_strServiceability = Localize.GetText( m_rm, "Serviceability.Full" );
 					break;
 				case Obbera.Instrument.Serviceability.LESSENED:
@@ -743,13 +742,13 @@ namespace Obbera.Modul.Measurement
 
 			switch ( m_iPipelineType )
 			{
-				case Obbera.Instrument.PipelineType.VERTEIL:
+				case Obbera.Instrument.PipelineType.DistributionLine:
 					m_strPipelineType = m_rm.GetString( "PipelineType.Verteil" );
 					break;
-				case Obbera.Instrument.PipelineType.VERBRAUCH:
+				case Obbera.Instrument.PipelineType.SupplyLine:
 					m_strPipelineType = m_rm.GetString( "PipelineType.Verbrauch" );
 					break;
-				case Obbera.Instrument.PipelineType.VERTEIL_VERBRAUCH:
+				case Obbera.Instrument.PipelineType.Both:
 					m_strPipelineType = m_rm.GetString( "PipelineType.VertVerb" );
 					break;
 			}
@@ -791,7 +790,7 @@ namespace Obbera.Modul.Measurement
 			{
 				m_displayInfo.AddLine( Localize.GetText( m_rm, "Label.TesterName.Text" ), m_strTesterName );
 			}
-			if ( m_strTesterName != string.Empty )
+			if ( m_strIdentification != string.Empty )
 			{
 				m_displayInfo.AddLine( Localize.GetText( m_rm, "Label.Identification.Text" ), m_strIdentification );
 			}
@@ -1301,11 +1300,11 @@ namespace Obbera.Modul.Measurement
 			// is "1".
 			if ( m_fAltitude > -100000f )
 			{
-				Obbera.Instrument.UnitConversion.Units unit = Obbera.Instrument.UnitConversion.Units.METER;
+				Obbera.Instrument.UnitConversion.Units unit = Obbera.Instrument.UnitConversion.Units.MeterAboveSeaLevel;
 
 				if ( config.PreferedAltitude == "1" )
 				{
-					unit = Obbera.Instrument.UnitConversion.Units.FEET;
+					unit = Obbera.Instrument.UnitConversion.Units.FeetAboveSeaLevel;
 				}
 
 				float fAltitude = m_fAltitude;

@@ -8,9 +8,7 @@ using System.Windows.Forms;
 using System.Data;
 
 using Infragistics.Win;
-using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTabControl;
-using Infragistics.Win.UltraWinGrid;
 
 
 
@@ -24,7 +22,7 @@ namespace Obbera.Modul.Measurement
 	/// <summary>
 	/// Class for view
 	/// </summary>
-    public class ViewMeasurement : Interface
+    public partial class ViewMeasurement : Interface
 	{	
 
         /// <summary>
@@ -82,7 +80,7 @@ namespace Obbera.Modul.Measurement
             m_iGasType                = int.MinValue;
             m_fCheckPressure          = float.MinValue;
             m_strCheckPressureUnit    = String.Empty;
-            m_iPipelineType           = Instrument.PipelineType.none;
+            m_iPipelineType           = Instrument.PipelineType.Undefined;
             m_iPipelineVolume         = int.MinValue;
             m_fPipelineVolumeLit      = float.MinValue;
             m_iStabilizationTime      = int.MinValue;
@@ -837,6 +835,11 @@ namespace Obbera.Modul.Measurement
                             else if (reader.Name.Equals("MassUncertainty75"))
                             {
                                 m_fMassUncertainty75 = Convert.ToSingle(s, NumberFormatInfo.InvariantInfo);
+                            }
+
+                            else if (reader.Name.Equals("MassUncertainty95"))
+                            {
+                                m_fMassUncertainty95 = Convert.ToSingle(s, NumberFormatInfo.InvariantInfo);
                             }
 
                             else if (reader.Name.Equals("FirmwareVersionProbe"))

@@ -258,7 +258,7 @@ namespace Obbera.Modul.Measurement
             TReport report = new Obbera.Report.TReport(m_database);
 
 			report.ChartNeeded += new TChartEventHandler(this.OnChartNeeded);
-			if (report.ReadTemplate(strTemplate, ReportType.Measuring, m_programType) == false)
+			if (report.ReadTemplate(strTemplate, ReportType.Measurement, m_programType) == false)
 				return;
 
 			CheckAndCreateAggregates(report);
@@ -279,7 +279,7 @@ namespace Obbera.Modul.Measurement
 			// fields were found.
 			if ((report.NewFieldsFound) && (m_programType == ProgramType.Managing))
 			{
-				report.SaveTemplate(ReportType.Measuring, null);
+				report.SaveTemplate(ReportType.Measurement, null);
 			}
 		}
 
@@ -297,7 +297,7 @@ namespace Obbera.Modul.Measurement
 
 			//Metrics
 			IntPtr hdc = g.GetHdc();
-			int pixHoehe = GetDeviceCaps(hdc.ToInt32(), 8);	//get device width
+			int pixHoehe = GetDeviceCaps(hdc, 8);	//get device width
 			g.ReleaseHdc(hdc);
 
 			SizeF txf10 = ev.Graphics.MeasureString("ABCDEFGHIJ", font);
@@ -589,7 +589,7 @@ namespace Obbera.Modul.Measurement
 
 			TReport tReport = new TReport(m_database);
 			tReport.ChartNeeded += new TChartEventHandler(this.OnChartNeeded);
-			if (tReport.ReadTemplate(strTemplate, ReportType.Measuring, m_programType) == false)
+			if (tReport.ReadTemplate(strTemplate, ReportType.Measurement, m_programType) == false)
 				return;
 
 			CheckAndCreateAggregates(tReport);
@@ -605,7 +605,7 @@ namespace Obbera.Modul.Measurement
 
             tReport.PreviewDialog(GetAllFields(Int32.Parse(selectData.SelectedType)), dataToPrint);
             // After preview, the template is always saved.
-            tReport.SaveTemplate(ReportType.Measuring, null);
+            tReport.SaveTemplate(ReportType.Measurement, null);
         }
 
         private bool IsParticleMeasurement(string strTemplate)

@@ -3,19 +3,13 @@ using System.Windows.Forms;
 using System.Data;
 using System.Globalization;
 using System.Resources;
-using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTabControl;
-using Infragistics.Win.UltraWinGrid;
 using Obbera.DB;
 using Obbera.UI;
 using Obbera.Base;
 using Obbera.Report;
 using Obbera.Instrument;
-using Obbera.Instrument.Generic;
 using Obbera.Instrument.UnitConversion;
-using ICSharpCode.SharpZipLib.Zip;
-using Obbera.Instrument.UserCalibration;
-using NValidate;
 
 namespace Obbera.Modul.Measurement
 {

@@ -1,6 +1,5 @@
 using Infragistics.Documents.Reports.Report;
 using Infragistics.Documents.Reports.Report.Section;
-using NValidate;
 using System;
 using System.Collections.Generic;
 using System.Data;

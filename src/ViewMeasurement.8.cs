@@ -7,8 +7,6 @@ using Obbera.DB;
 using Obbera.UI;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win;
-using Infragistics.Win.UltraWinToolbars;
-using Infragistics.Win.UltraWinGrid;
 using Obbera.UI.Controls;
 using TDataSet = System.Data.DataSet;
 using TDataRow = System.Data.DataRow;

@@ -19,7 +19,7 @@ namespace Obbera.Modul.Measurement
     public partial class ViewMeasurement : Interface
     {
         [DllImport("gdi32.dll")]
-        static extern int GetDeviceCaps(int hdc, int capindex);
+        static extern int GetDeviceCaps(IntPtr hdc, int capindex);
         /// <summary>
         /// These are standard GDI GetDeviceCaps indexes. HORZRES and VERTRES give the printable
         /// width and height in device pixels, and PHYSICALOFFSETX/Y give the distance from the

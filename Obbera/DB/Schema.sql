@@ -1,0 +1,12 @@
+CREATE TABLE Customer (CustomerID TEXT PRIMARY KEY, CustomerIDShown TEXT, Name TEXT, Street TEXT, ZIPCode TEXT, City TEXT, Phone TEXT, Email TEXT);
+CREATE TABLE System (SystemID TEXT PRIMARY KEY, SystemIDShown TEXT, Identifier TEXT, Street TEXT, ZIPCode TEXT, City TEXT, CustomerID TEXT, FurnacePower TEXT, FurnacePowerText TEXT, BoilerPower TEXT, BoilerPowerText TEXT);
+CREATE TABLE Measurement (MeasurementID TEXT PRIMARY KEY, SystemID TEXT, ParentID TEXT, Type INTEGER, MeasureTime TEXT, EndTime TEXT, Protocol TEXT, Ranges TEXT DEFAULT '', Remark TEXT DEFAULT '', FormularID TEXT DEFAULT '', Signature TEXT, LastChange TEXT, ReplikID TEXT);
+CREATE TABLE ApplicationData (MeasurementID TEXT, Name TEXT, Value TEXT, PRIMARY KEY (MeasurementID, Name));
+CREATE TABLE DataSheet (SystemID TEXT, Name TEXT, Value TEXT, PRIMARY KEY (SystemID, Name));
+CREATE TABLE MeasureType (TypeID INTEGER PRIMARY KEY, Name TEXT, Particle INTEGER DEFAULT 0);
+CREATE TABLE Config (Key TEXT PRIMARY KEY, Value TEXT);
+CREATE TABLE ConfigLong (Key TEXT PRIMARY KEY, Value TEXT);
+CREATE TABLE ConfigMachine (Machine TEXT, Key TEXT, Value TEXT, PRIMARY KEY (Machine, Key));
+CREATE TABLE ReportTemplate (Name TEXT PRIMARY KEY, Template TEXT, Fields TEXT DEFAULT '', LastChange TEXT);
+CREATE TABLE Logo (LogoID INTEGER PRIMARY KEY, Image BLOB);
+CREATE TABLE Formular (FormularID TEXT, Name TEXT, Value TEXT);

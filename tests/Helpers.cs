@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Obbera.Base;
+using Obbera.DB;
+using ObberaEasySoft;
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+namespace Obbera.Tests
+{
+	/// <summary>
+	/// A new database file with the schema and the README's example data
+	/// </summary>
+	public static class TestDb
+	{
+		public static Database Create()
+		{
+			string strFile = Path.Combine( Path.GetTempPath(), "obbera-test-" + Guid.NewGuid().ToString( "N" ) + ".db" );
+			Database database = new Database( strFile );
+			database.Execute( File.ReadAllText( Path.Combine( Path.GetDirectoryName( typeof( TestDb ).Assembly.Location ), "example.sql" ) ) );
+			return database;
+		}
+	}
+
+	/// <summary>
+	/// The program's main window on a measurement, shown and laid out
+	/// </summary>
+	public sealed class Host : IDisposable
+	{
+		public Host( Database database, string strMeasurementID, ProgramType programType = ProgramType.ONLINE )
+		{
+			Database = database;
+			Form = new MainForm( database, strMeasurementID, programType );
+			Form.Show();
+			Pump();
+		}
+
+		public Database Database { get; private set; }
+		public MainForm Form { get; private set; }
+
+		public static void Pump()
+		{
+			for ( int i = 0; i < 5; i++ )
+			{
+				Application.DoEvents();
+			}
+		}
+
+		public T Find<T>( Func<T, bool> match = null ) where T : Control
+		{
+			List<T> found = FindAll<T>();
+			return found.Find( c => match == null || match( c ) );
+		}
+
+		public List<T> FindAll<T>() where T : Control
+		{
+			List<T> found = new List<T>();
+			Collect( Form, found );
+			return found;
+		}
+
+		private static void Collect<T>( Control parent, List<T> found ) where T : Control
+		{
+			foreach ( Control c in parent.Controls )
+			{
+				if ( c is T )
+				{
+					found.Add( (T)c );
+				}
+				Collect( c, found );
+			}
+		}
+
+		public void Dispose()
+		{
+			Form.Close();
+			Form.Dispose();
+			Pump();
+		}
+	}
+
+	/// <summary>
+	/// Answers the next modal window (dialog or message box) that opens while an action runs
+	/// </summary>
+	public static class Modal
+	{
+		/// <summary>
+		/// Runs the action; each modal window that opens is handed to answer in turn and then
+		/// closed. Returns the texts of the message boxes seen.
+		/// </summary>
+		public static List<string> Run( Action action, params Action<Form>[] answers )
+		{
+			List<string> messages = new List<string>();
+			HashSet<Form> before = new HashSet<Form>();
+			foreach ( Form f in Application.OpenForms )
+			{
+				before.Add( f );
+			}
+			int iNext = 0;
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				List<Form> open = new List<Form>();
+				foreach ( Form f in Application.OpenForms )
+				{
+					open.Add( f );
+				}
+				foreach ( Form f in open )
+				{
+					if ( before.Contains( f ) || !f.Visible )
+					{
+						continue;
+					}
+					before.Add( f );
+					FieldInfo text = f.GetType().GetField( "msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic );
+					if ( text != null )
+					{
+						messages.Add( (string)text.GetValue( f ) );
+						f.Close();
+					}
+					else if ( iNext < answers.Length )
+					{
+						answers[iNext++]( f );
+					}
+					else
+					{
+						f.Close();
+					}
+				}
+			};
+			timer.Start();
+			try
+			{
+				action();
+			}
+			finally
+			{
+				timer.Stop();
+				timer.Dispose();
+			}
+			return messages;
+		}
+	}
+}
