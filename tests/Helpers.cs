@@ -52,14 +52,41 @@ namespace Obbera.Tests
 
 		public T Find<T>( Func<T, bool> match = null ) where T : Control
 		{
-			List<T> found = FindAll<T>();
-			return found.Find( c => match == null || match( c ) );
+			return Find( Form, match );
 		}
 
 		public List<T> FindAll<T>() where T : Control
 		{
+			return FindAll<T>( Form );
+		}
+
+		/// <summary>
+		/// Brings the tab with this key to the front, as a click on it does
+		/// </summary>
+		public void ShowTab( string strKey )
+		{
+			Infragistics.Win.UltraWinTabControl.UltraTabControl tabs = Find<Infragistics.Win.UltraWinTabControl.UltraTabControl>();
+			tabs.SelectedTab = tabs.Tabs[strKey];
+			Pump();
+		}
+
+		/// <summary>
+		/// Clicks the visible button of the view with this text
+		/// </summary>
+		public void Click( string strText )
+		{
+			Find<Button>( b => b.Text == strText && b.Visible ).PerformClick();
+		}
+
+		public static T Find<T>( Control root, Func<T, bool> match = null ) where T : Control
+		{
+			return FindAll<T>( root ).Find( c => match == null || match( c ) );
+		}
+
+		public static List<T> FindAll<T>( Control root ) where T : Control
+		{
 			List<T> found = new List<T>();
-			Collect( Form, found );
+			Collect( root, found );
 			return found;
 		}
 
@@ -73,6 +100,21 @@ namespace Obbera.Tests
 				}
 				Collect( c, found );
 			}
+		}
+
+		/// <summary>
+		/// Answers a file dialog with this file name
+		/// </summary>
+		public static void FileDialog( Form dialog, string strFileName )
+		{
+			foreach ( ComboBox box in FindAll<ComboBox>( dialog ) )
+			{
+				if ( box.DropDownStyle != ComboBoxStyle.DropDownList )
+				{
+					box.Text = strFileName;
+				}
+			}
+			Find<Button>( dialog, b => b.Text == "Save" || b.Text == "Open" ).PerformClick();
 		}
 
 		public void Dispose()

@@ -52,9 +52,7 @@ namespace Obbera.Tests
 		{
 			using ( Host host = new Host( TestDb.Create(), "M-1002" ) )
 			{
-				UltraTabControl tabs = host.Find<UltraTabControl>();
-				tabs.SelectedTab = tabs.Tabs["Table"];
-				Host.Pump();
+				host.ShowTab( "Table" );
 				TDisplayList single = host.FindAll<TDisplayList>().Single( l => l.FieldList.Count == 2 );
 				Assert.True( single.Visible );
 				Assert.False( host.Find<TDataList>( l => l.Dock == DockStyle.Top ).Parent.Visible );

@@ -47,6 +47,7 @@ namespace Obbera.UI.Controls
 		private bool m_bHasItalics;
 		private int[] m_iRanges;
 		private Font m_fontItalic;
+		private static readonly Color[] s_rangeColors = { Color.LightSkyBlue, Color.LightGreen, Color.Khaki, Color.LightGray };
 
 		public event EventHandler RangesChanged;
 		public event EventHandler viewEvent;
@@ -68,9 +69,25 @@ namespace Obbera.UI.Controls
 			set { m_bHasItalics = value; }
 		}
 
+		/// <summary>
+		/// Bereiche 1 bis 3 über das Kontextmenü aus den gewählten Zeilen markieren
+		/// </summary>
 		public bool HasRanges
 		{
-			set { }
+			set
+			{
+				ContextMenuStrip = null;
+				if ( value )
+				{
+					ContextMenuStrip = new ContextMenuStrip();
+					for ( int i = 0; i < 3; i++ )
+					{
+						int iRange = i;
+						ContextMenuStrip.Items.Add( Localize.GetText( "TDataList.Range" + ( i + 1 ) ), null, delegate { MarkRange( iRange ); } );
+					}
+					ContextMenuStrip.Items.Add( Localize.GetText( "TDataList.ClearRanges" ), null, delegate { MarkRange( -1 ); } );
+				}
+			}
 		}
 
 		public string OrderColumn
@@ -148,6 +165,29 @@ namespace Obbera.UI.Controls
 			}
 			m_columns.Add( column );
 			Columns.Add( strHeader, iWidth );
+		}
+
+		/// <summary>
+		/// Mono löst die Breiten -1 (Inhalt) und -2 (Kopf und Inhalt) erst nach EndUpdate auf und
+		/// meldet das nicht; hier werden sie gleich ausgerechnet, damit die Meldung die Breite trägt.
+		/// </summary>
+		protected override void OnColumnWidthChanged( ColumnWidthChangedEventArgs e )
+		{
+			ColumnHeader column = Columns[e.ColumnIndex];
+			if ( column.Width < 0 )
+			{
+				int iWidth = ( column.Width == -2 ) ? TextRenderer.MeasureText( column.Text, Font ).Width : 0;
+				foreach ( ListViewItem item in Items )
+				{
+					if ( e.ColumnIndex < item.SubItems.Count )
+					{
+						iWidth = Math.Max( iWidth, TextRenderer.MeasureText( item.SubItems[e.ColumnIndex].Text, Font ).Width );
+					}
+				}
+				column.Width = iWidth + 12;
+				return;
+			}
+			base.OnColumnWidthChanged( e );
 		}
 
 		protected override void OnResize( EventArgs e )
@@ -228,8 +268,63 @@ namespace Obbera.UI.Controls
 			return m_iRanges;
 		}
 
+		/// <summary>
+		/// Bereich von der ersten bis zur letzten gewählten Zeile der Tabelle; -1 löscht alle
+		/// </summary>
+		private void MarkRange( int iRange )
+		{
+			int[] iRanges = new int[6];
+			if ( m_iRanges != null )
+			{
+				Array.Copy( m_iRanges, iRanges, Math.Min( 6, m_iRanges.Length ) );
+			}
+			if ( iRange >= 0 )
+			{
+				if ( SelectedItems.Count == 0 )
+				{
+					return;
+				}
+				int iFirst = int.MaxValue;
+				int iLast = -1;
+				foreach ( ListViewItem item in SelectedItems )
+				{
+					iFirst = Math.Min( iFirst, (int)item.Tag );
+					iLast = Math.Max( iLast, (int)item.Tag );
+				}
+				iRanges[2 * iRange] = iFirst;
+				iRanges[2 * iRange + 1] = iLast - iFirst + 1;
+			}
+			else
+			{
+				iRanges = new int[6];
+			}
+			SetRanges( iRanges );
+			if ( RangesChanged != null )
+			{
+				RangesChanged( this, EventArgs.Empty );
+			}
+		}
+
+		/// <summary>
+		/// Färbt die Zeilen jedes Bereichs in seiner Farbe
+		/// </summary>
 		private void ShowRanges()
 		{
+			foreach ( ListViewItem item in Items )
+			{
+				Color color = BackColor;
+				for ( int i = 0; m_iRanges != null && i + 1 < m_iRanges.Length; i += 2 )
+				{
+					if ( (int)item.Tag >= m_iRanges[i] && (int)item.Tag < m_iRanges[i] + m_iRanges[i + 1] )
+					{
+						color = s_rangeColors[i / 2 % s_rangeColors.Length];
+					}
+				}
+				foreach ( ListViewItem.ListViewSubItem subItem in item.SubItems )
+				{
+					subItem.BackColor = color;
+				}
+			}
 		}
 
 		private void OnColumnClick( object sender, ColumnClickEventArgs e )
