@@ -1,9 +1,14 @@
 // Stand-in for the Infragistics report-document API that the measurement view calls to put the
-// graph into a PDF file. It is not the Infragistics library.
+// graph into a PDF file: it hands the pages and images on to PDFsharp. It is not the Infragistics
+// library.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using Infragistics.Documents.Reports.Report.Section;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
 
 namespace Infragistics.Documents.Reports.Graphics
 {
@@ -92,6 +97,79 @@ namespace Infragistics.Documents.Reports.Report.Section
 		float Height { get; }
 		Infragistics.Documents.Reports.Report.IImage AddImage( Infragistics.Documents.Reports.Graphics.Image image, float fX, float fY );
 	}
+
+	/// <summary>
+	/// Abschnitt: Seiten gleicher Größe und Ränder
+	/// </summary>
+	internal class Section : ISection
+	{
+		public Section()
+		{
+			PageSize = PageSizes.A4;
+			PageMargins = new PageMargins();
+			Pages = new List<SectionPage>();
+		}
+
+		public SizeF PageSize { get; set; }
+		public PageMargins PageMargins { get; private set; }
+		public List<SectionPage> Pages { get; private set; }
+
+		public ISectionPage AddPage()
+		{
+			SectionPage page = new SectionPage( this );
+			Pages.Add( page );
+			return page;
+		}
+	}
+
+	/// <summary>
+	/// Seite; Bilder stehen an ihrem Platz innerhalb der Ränder
+	/// </summary>
+	internal class SectionPage : ISectionPage
+	{
+		private Section m_section;
+
+		public SectionPage( Section section )
+		{
+			m_section = section;
+			Images = new List<PlacedImage>();
+		}
+
+		public List<PlacedImage> Images { get; private set; }
+
+		public float Width
+		{
+			get { return m_section.PageSize.Width; }
+		}
+
+		public float Height
+		{
+			get { return m_section.PageSize.Height; }
+		}
+
+		public Infragistics.Documents.Reports.Report.IImage AddImage( Infragistics.Documents.Reports.Graphics.Image image, float fX, float fY )
+		{
+			PlacedImage placed = new PlacedImage( image, fX, fY );
+			Images.Add( placed );
+			return placed;
+		}
+	}
+
+	internal class PlacedImage : Infragistics.Documents.Reports.Report.IImage
+	{
+		public PlacedImage( Infragistics.Documents.Reports.Graphics.Image image, float fX, float fY )
+		{
+			Image = image;
+			X = fX;
+			Y = fY;
+		}
+
+		public Infragistics.Documents.Reports.Graphics.Image Image { get; private set; }
+		public float X { get; private set; }
+		public float Y { get; private set; }
+		public FixedWidth Width { get; set; }
+		public FixedHeight Height { get; set; }
+	}
 }
 
 namespace Infragistics.Documents.Reports.Report
@@ -124,14 +202,46 @@ namespace Infragistics.Documents.Reports.Report
 
 		public ReportInfo Info { get; private set; }
 
+		private List<Section.Section> m_sections = new List<Section.Section>();
+
 		public ISection AddSection()
 		{
-			throw new NotImplementedException();
+			Section.Section section = new Section.Section();
+			m_sections.Add( section );
+			return section;
 		}
 
+		/// <summary>
+		/// Schreibt das Dokument als PDF
+		/// </summary>
 		public void Publish( string strFileName, FileFormat format )
 		{
-			throw new NotImplementedException();
+			PdfDocument document = new PdfDocument();
+			document.Info.Author = Info.Author ?? string.Empty;
+			foreach ( Section.Section section in m_sections )
+			{
+				foreach ( SectionPage page in section.Pages )
+				{
+					PdfPage pdfPage = document.AddPage();
+					pdfPage.Width = XUnit.FromPoint( page.Width );
+					pdfPage.Height = XUnit.FromPoint( page.Height );
+					using ( XGraphics g = XGraphics.FromPdfPage( pdfPage ) )
+					{
+						foreach ( PlacedImage placed in page.Images )
+						{
+							MemoryStream stream = new MemoryStream();
+							placed.Image.Bitmap.Save( stream, ImageFormat.Png );
+							stream.Position = 0;
+							XImage image = XImage.FromStream( stream );
+							float fMargin = section.PageMargins.All;
+							g.DrawImage( image, fMargin + placed.X, fMargin + placed.Y,
+								placed.Width != null ? placed.Width.Value : placed.Image.Bitmap.Width,
+								placed.Height != null ? placed.Height.Value : placed.Image.Bitmap.Height );
+						}
+					}
+				}
+			}
+			document.Save( strFileName );
 		}
 	}
 }

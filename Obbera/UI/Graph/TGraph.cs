@@ -2,7 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
+using System.Security;
+using System.Text;
 using System.Windows.Forms;
+using System.Xml;
 
 namespace Obbera.UI.Graph
 {
@@ -11,13 +15,13 @@ namespace Obbera.UI.Graph
 	/// </summary>
 	public class TGraphItem
 	{
-		public TGraphItem( ArrayList values, string strCaption )
+		public TGraphItem( ArrayList values, string strCaption, int iNumber )
 		{
 			Values = values;
 			Caption = strCaption;
 			Legend = strCaption;
+			Curve = iNumber;
 			Autoscale = true;
-			Visible = true;
 			PrecisionAutoscale = 1.0;
 		}
 
@@ -25,13 +29,21 @@ namespace Obbera.UI.Graph
 		public string Caption { get; private set; }
 		public string Legend { get; set; }
 		public Color Color { get; set; }
-		public bool Visible { get; set; }
+		/// <summary>
+		/// Nummer der Kurve, 0 = nicht gezeichnet
+		/// </summary>
+		public int Curve { get; set; }
 		public bool Autoscale { get; set; }
 		public double MinAutoscale { get; set; }
 		public double MaxAutoscale { get; set; }
 		public double PrecisionAutoscale { get; set; }
 		public double YMin { get; set; }
 		public double YMax { get; set; }
+
+		public bool Visible
+		{
+			get { return Curve != 0; }
+		}
 
 		/// <summary>
 		/// Skala von min bis max, auf ganze Vielfache der Genauigkeit erweitert
@@ -68,11 +80,15 @@ namespace Obbera.UI.Graph
 			m_graph = graph;
 		}
 
+		/// <summary>
+		/// Neue Kurve; zuvor gesetzte Einstellungen ihres Kanals gelten für sie
+		/// </summary>
 		public TGraphItem Add( ArrayList values, string strCaption )
 		{
-			TGraphItem item = new TGraphItem( values, strCaption );
+			TGraphItem item = new TGraphItem( values, strCaption, Count + 1 );
 			item.Color = TGraph.DefaultColors[Count % TGraph.DefaultColors.Length];
 			Add( item );
+			m_graph.ApplySettings( item );
 			m_graph.Invalidate();
 			return item;
 		}
@@ -88,6 +104,9 @@ namespace Obbera.UI.Graph
 		private DateTime m_dateStart;
 		private double m_dMinutes = 1.0;
 		private int m_iTicksY = 10;
+		private bool m_bShowXMinutes;
+		private string m_strXAxis;
+		private Dictionary<int, XmlNode> m_channels = new Dictionary<int, XmlNode>();
 
 		public TGraph()
 		{
@@ -98,12 +117,25 @@ namespace Obbera.UI.Graph
 
 		public TGraphItemCollection Items { get; private set; }
 
-		public string Settings { get; set; }
+		/// <summary>
+		/// X-Achse in Minuten seit dem Start, wenn die Einstellungen nichts anderes sagen
+		/// </summary>
+		public bool ShowXMinutes
+		{
+			set
+			{
+				m_bShowXMinutes = value;
+				Invalidate();
+			}
+		}
 
 		/// <summary>
-		/// X-Achse in Minuten seit dem Start statt in Uhrzeit
+		/// X-Achse in Minuten (sonst Uhrzeit): aus der Einstellung XAxis, sonst ShowXMinutes
 		/// </summary>
-		public bool ShowXMinutes { get; set; }
+		public bool XMinutes
+		{
+			get { return ( m_strXAxis == null ) ? m_bShowXMinutes : m_strXAxis == "Minutes"; }
+		}
 
 		public int TicksY
 		{
@@ -120,37 +152,159 @@ namespace Obbera.UI.Graph
 			Invalidate();
 		}
 
+		/// <summary>
+		/// Einstellungen als XML: TGraphSettings mit XAxis (Clock oder Minutes) und je Kanal
+		/// Number, AutoScale (1, oder 0 mit Min und Max), Curve (0 = nicht gezeichnet), Legend
+		/// und Color ("a,r,g,b")
+		/// </summary>
+		public string Settings
+		{
+			get
+			{
+				StringBuilder sb = new StringBuilder( "<?xml version=\"1.0\" encoding=\"utf-16\"?><TGraphSettings>" );
+				sb.Append( "<XAxis>" + ( XMinutes ? "Minutes" : "Clock" ) + "</XAxis>" );
+				for ( int i = 0; i < Items.Count; i++ )
+				{
+					TGraphItem item = Items[i];
+					sb.Append( ChannelXml( i + 1, item.Autoscale, item.YMin, item.YMax, item.Curve, item.Legend, item.Color ) );
+				}
+				return sb.Append( "</TGraphSettings>" ).ToString();
+			}
+			set
+			{
+				m_strXAxis = null;
+				m_channels.Clear();
+				XmlDocument document = new XmlDocument();
+				try
+				{
+					document.LoadXml( value );
+				}
+				catch ( XmlException )
+				{
+					return;
+				}
+				XmlNode xAxis = document.SelectSingleNode( "/TGraphSettings/XAxis" );
+				m_strXAxis = ( xAxis == null ) ? null : xAxis.InnerText;
+				foreach ( XmlNode channel in document.SelectNodes( "/TGraphSettings/Channel" ) )
+				{
+					int iNumber;
+					if ( int.TryParse( Text( channel, "Number" ), out iNumber ) )
+					{
+						m_channels[iNumber] = channel;
+					}
+				}
+				foreach ( TGraphItem item in Items )
+				{
+					ApplySettings( item );
+				}
+				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// Ein Kanal der Einstellungen als XML
+		/// </summary>
+		public static string ChannelXml( int iNumber, bool bAutoScale, double dMin, double dMax, int iCurve, string strLegend, Color color )
+		{
+			string strXml = "<Channel><Number>" + iNumber + "</Number><AutoScale>" + ( bAutoScale ? "1" : "0" ) + "</AutoScale>";
+			if ( !bAutoScale )
+			{
+				strXml += "<Min>" + dMin.ToString( CultureInfo.InvariantCulture ) + "</Min><Max>" + dMax.ToString( CultureInfo.InvariantCulture ) + "</Max>";
+			}
+			return strXml + "<Curve>" + iCurve + "</Curve><Legend>" + SecurityElement.Escape( strLegend ) + "</Legend><Color>"
+				+ color.A + "," + color.R + "," + color.G + "," + color.B + "</Color></Channel>";
+		}
+
+		private static string Text( XmlNode node, string strName )
+		{
+			XmlNode child = node.SelectSingleNode( strName );
+			return ( child == null ) ? null : child.InnerText;
+		}
+
+		/// <summary>
+		/// Übernimmt die Einstellungen des Kanals der Kurve, soweit sie da sind
+		/// </summary>
+		internal void ApplySettings( TGraphItem item )
+		{
+			XmlNode channel;
+			if ( !m_channels.TryGetValue( Items.IndexOf( item ) + 1, out channel ) )
+			{
+				return;
+			}
+			int iCurve;
+			if ( int.TryParse( Text( channel, "Curve" ), out iCurve ) )
+			{
+				item.Curve = iCurve;
+			}
+			if ( Text( channel, "Legend" ) != null )
+			{
+				item.Legend = Text( channel, "Legend" );
+			}
+			string[] strColor = ( Text( channel, "Color" ) ?? string.Empty ).Split( ',' );
+			if ( strColor.Length == 4 )
+			{
+				item.Color = Color.FromArgb( int.Parse( strColor[0] ), int.Parse( strColor[1] ), int.Parse( strColor[2] ), int.Parse( strColor[3] ) );
+			}
+			double dMin, dMax;
+			if ( Text( channel, "AutoScale" ) == "0" && double.TryParse( Text( channel, "Min" ), NumberStyles.Float, CultureInfo.InvariantCulture, out dMin )
+				&& double.TryParse( Text( channel, "Max" ), NumberStyles.Float, CultureInfo.InvariantCulture, out dMax ) )
+			{
+				item.Autoscale = false;
+				item.YMin = dMin;
+				item.YMax = dMax;
+			}
+			else if ( !item.Autoscale )
+			{
+				item.Autoscale = true;
+				item.SetYScale( item.MinAutoscale, item.MaxAutoscale, item.PrecisionAutoscale );
+			}
+		}
+
+		/// <summary>
+		/// Das Diagramm als Bild, farbig oder grau; null, wenn keine Kurve zu zeichnen ist
+		/// </summary>
 		public Bitmap GetBitmap( bool bColor )
 		{
-			throw new NotImplementedException();
+			if ( !Items.Exists( delegate( TGraphItem i ) { return i.Visible; } ) )
+			{
+				return null;
+			}
+			Size size = ( Width > 100 && Height > 100 ) ? Size : new Size( 800, 500 );
+			Bitmap bitmap = new Bitmap( size.Width, size.Height );
+			using ( Graphics g = Graphics.FromImage( bitmap ) )
+			{
+				g.Clear( Color.White );
+				Draw( g, new Rectangle( Point.Empty, size ), bColor );
+			}
+			return bitmap;
 		}
 
 		protected override void OnPaint( PaintEventArgs e )
 		{
 			base.OnPaint( e );
-			Draw( e.Graphics, ClientRectangle );
+			Draw( e.Graphics, ClientRectangle, true );
 		}
 
 		/// <summary>
-		/// Zeichnet Achsen und Kurven; die Y-Beschriftung gilt für die erste sichtbare Kurve
+		/// Zeichnet Legende, Achsen und Kurven; die Y-Beschriftung gilt für die erste sichtbare Kurve
 		/// </summary>
-		private void Draw( Graphics g, Rectangle rect )
+		private void Draw( Graphics g, Rectangle rect, bool bColor )
 		{
-			Rectangle plot = new Rectangle( rect.Left + 60, rect.Top + 10 + Font.Height * ( 1 + Items.Count / 4 ), rect.Width - 80, 0 );
+			List<TGraphItem> visible = Items.FindAll( delegate( TGraphItem i ) { return i.Visible; } );
+			Rectangle plot = new Rectangle( rect.Left + 60, rect.Top + 10 + Font.Height * ( 1 + ( visible.Count - 1 ) / 4 ), rect.Width - 80, 0 );
 			plot.Height = rect.Bottom - 30 - plot.Top;
 			if ( plot.Width <= 0 || plot.Height <= 0 )
 			{
 				return;
 			}
 			g.DrawRectangle( Pens.Black, plot );
-			TGraphItem first = Items.Find( delegate( TGraphItem i ) { return i.Visible; } );
 			for ( int t = 0; t <= m_iTicksY; t++ )
 			{
 				float fY = plot.Bottom - t * plot.Height / (float)m_iTicksY;
 				g.DrawLine( Pens.LightGray, plot.Left, fY, plot.Right, fY );
-				if ( first != null )
+				if ( visible.Count > 0 )
 				{
-					double dValue = first.YMin + t * ( first.YMax - first.YMin ) / m_iTicksY;
+					double dValue = visible[0].YMin + t * ( visible[0].YMax - visible[0].YMin ) / m_iTicksY;
 					g.DrawString( dValue.ToString( "G4" ), Font, Brushes.Black, rect.Left + 2, fY - Font.Height / 2 );
 				}
 			}
@@ -158,23 +312,19 @@ namespace Obbera.UI.Graph
 			{
 				double dMinute = t * m_dMinutes / 5;
 				float fX = plot.Left + t * plot.Width / 5f;
-				string strLabel = ShowXMinutes ? dMinute.ToString( "F1" ) : m_dateStart.AddMinutes( dMinute ).ToString( "T" );
+				string strLabel = XMinutes ? dMinute.ToString( "F1" ) : m_dateStart.AddMinutes( dMinute ).ToString( "T" );
 				g.DrawString( strLabel, Font, Brushes.Black, fX - 20, plot.Bottom + 4 );
 			}
-			int iLegend = 0;
-			foreach ( TGraphItem item in Items )
+			for ( int n = 0; n < visible.Count; n++ )
 			{
-				if ( !item.Visible )
+				TGraphItem item = visible[n];
+				int iGrey = (int)( item.Color.R * 0.3 + item.Color.G * 0.59 + item.Color.B * 0.11 );
+				using ( Pen pen = new Pen( bColor ? item.Color : Color.FromArgb( iGrey, iGrey, iGrey ), 1.5f ) )
 				{
-					continue;
-				}
-				using ( Pen pen = new Pen( item.Color, 1.5f ) )
-				{
-					float fLegendX = rect.Left + 60 + ( iLegend % 4 ) * ( rect.Width - 80 ) / 4f;
-					float fLegendY = rect.Top + 4 + ( iLegend / 4 ) * Font.Height;
+					float fLegendX = rect.Left + 60 + ( n % 4 ) * ( rect.Width - 80 ) / 4f;
+					float fLegendY = rect.Top + 4 + ( n / 4 ) * Font.Height;
 					g.DrawLine( pen, fLegendX, fLegendY + Font.Height / 2, fLegendX + 15, fLegendY + Font.Height / 2 );
 					g.DrawString( item.Legend, Font, Brushes.Black, fLegendX + 18, fLegendY );
-					iLegend++;
 					List<PointF> points = new List<PointF>();
 					double dRange = ( item.YMax > item.YMin ) ? item.YMax - item.YMin : 1.0;
 					for ( int i = 0; i + 1 < item.Values.Count; i += 2 )
@@ -192,33 +342,6 @@ namespace Obbera.UI.Graph
 					}
 				}
 			}
-		}
-	}
-
-	/// <summary>
-	/// Einstellungen eines Diagramms
-	/// </summary>
-	public class TGraphDialogEx : Form
-	{
-		public TGraphDialogEx( TGraph graph )
-		{
-			throw new NotImplementedException();
-		}
-	}
-
-	/// <summary>
-	/// Farbband von Grün nach Rot mit Marke
-	/// </summary>
-	public class ColorBand
-	{
-		public float Value { get; set; }
-		public bool Single { get; set; }
-		public string Text { get; set; }
-		public string[] Labels { get; set; }
-
-		public Bitmap Bitmap
-		{
-			get { throw new NotImplementedException(); }
 		}
 	}
 }
