@@ -120,13 +120,56 @@ namespace Obbera.Modul.Measurement
 		}
 	}
 
-	public class SelectReportTemplateDialog : Form
+	/// <summary>
+	/// Auswahl der Berichtsvorlage: die Messarten mit einer Vorlage "MeasureData.&lt;Messart&gt;"
+	/// und die allgemeine Vorlage "MeasureData.0"
+	/// </summary>
+	public class SelectReportTemplateDialog : ModulDialog
 	{
-		public SelectReportTemplateDialog( ResourceManager rm, Database database, ProgramType programType )
+		private ListBox m_list = new ListBox();
+		private FieldList m_types = new FieldList();
+		private string m_strSelectedType;
+
+		public SelectReportTemplateDialog( ResourceManager rm, Database database, ProgramType programType ) : base( rm, "Dialog.SelectReportTemplate.Text", 360, 300 )
 		{
-			throw new NotImplementedException();
+			Obbera.DB.Report report = new Obbera.DB.Report( database );
+			if ( report.IsTemplateAvailable( "MeasureData.0" ) )
+			{
+				m_types.AddField( "0", Localize.GetText( rm, "Template.General.Text" ) );
+			}
+			FieldList names = Obbera.Instrument.MeasureTypes.TranslateNames( database, programType );
+			for ( int i = 0; i < names.Count; i++ )
+			{
+				if ( report.IsTemplateAvailable( "MeasureData." + names.GetFieldName( i ) ) )
+				{
+					m_types.AddField( names.GetFieldName( i ), names.GetField( i ) );
+				}
+			}
+			m_list.Bounds = new Rectangle( 15, 15, 330, 230 );
+			for ( int i = 0; i < m_types.Count; i++ )
+			{
+				m_list.Items.Add( m_types.GetField( i ) );
+			}
+			Controls.Add( m_list );
 		}
 
-		public string SelectedType { get; set; }
+		/// <summary>
+		/// Nummer der gewählten Messart; gesetzt wählt sie vor, wenn sie eine Vorlage hat
+		/// </summary>
+		public string SelectedType
+		{
+			get { return ( m_list.SelectedIndex >= 0 ) ? m_types.GetFieldName( m_list.SelectedIndex ) : m_strSelectedType; }
+			set
+			{
+				m_strSelectedType = value;
+				for ( int i = 0; i < m_types.Count; i++ )
+				{
+					if ( m_types.GetFieldName( i ) == value )
+					{
+						m_list.SelectedIndex = i;
+					}
+				}
+			}
+		}
 	}
 }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using Obbera.UI.Graph;
 using PdfSharp.Pdf;
@@ -17,11 +14,6 @@ namespace Obbera.Tests
 {
 	public class GraphTests
 	{
-		private static string TempFile( string strExtension )
-		{
-			return Path.Combine( Path.GetTempPath(), "obbera-graph-" + Guid.NewGuid().ToString( "N" ) + strExtension );
-		}
-
 		/// <summary>
 		/// Number of image XObjects on the pages of a PDF
 		/// </summary>
@@ -129,20 +121,20 @@ namespace Obbera.Tests
 			{
 				host.ShowTab( "Graphics" );
 				TGraph graph = host.Find<TGraph>();
-				string strPng = TempFile( ".png" );
+				string strPng = Tool.TempFile( ".png" );
 				Modal.Run( () => host.Click( "Save graph" ), f => Host.FileDialog( f, strPng ) );
 				using ( Image image = Image.FromFile( strPng ) )
 				{
 					Assert.Equal( graph.Size, image.Size );
 				}
 
-				string strPdf = TempFile( ".pdf" );
+				string strPdf = Tool.TempFile( ".pdf" );
 				Modal.Run( () => host.Click( "Save graph" ), f => Host.FileDialog( f, strPdf ) );
 				int iPages;
 				Assert.Equal( 1, PdfImages( strPdf, out iPages ) );
 				Assert.Equal( 1, iPages );
 
-				string strText = TempFile( ".txt" );
+				string strText = Tool.TempFile( ".txt" );
 				List<string> messages = Modal.Run( () => host.Click( "Save graph" ), f => Host.FileDialog( f, strText ) );
 				Assert.Equal( new[] { "The graph can be saved as .bmp, .gif, .jpg, .png or .pdf only." }, messages );
 				Assert.False( File.Exists( strText ) );
@@ -152,25 +144,13 @@ namespace Obbera.Tests
 		[Fact]
 		public void PrintBitmapPrintsOnePage()
 		{
-			Match match = Regex.Match( File.ReadAllText( "/etc/cups/cups-pdf.conf" ), @"^Out\s+(\S+)", RegexOptions.Multiline );
-			string strOut = match.Groups[1].Value;
-			HashSet<string> before = new HashSet<string>( Directory.GetFiles( strOut, "*.pdf" ) );
+			string strPrinted;
 			using ( Host host = new Host( TestDb.Create(), "M-1001" ) )
 			{
 				host.ShowTab( "Graphics" );
-				Modal.Run( () => host.Click( "Print graph" ), f => Host.Find<Button>( f, b => b.Text == "OK" ).PerformClick() );
+				strPrinted = Tool.Printed( () => Modal.Run( () => host.Click( "Print graph" ), f => Host.Find<Button>( f, b => b.Text == "OK" ).PerformClick() ) );
 			}
-			string strPrinted = null;
-			for ( int i = 0; i < 60 && strPrinted == null; i++ )
-			{
-				Thread.Sleep( 500 );
-				strPrinted = Directory.GetFiles( strOut, "*.pdf" ).FirstOrDefault( f => !before.Contains( f ) );
-			}
-			Assert.NotNull( strPrinted );
-			Thread.Sleep( 1000 );
-			Process process = Process.Start( new ProcessStartInfo( "pdfimages", "-list \"" + strPrinted + "\"" ) { RedirectStandardOutput = true, UseShellExecute = false } );
-			string[] lines = process.StandardOutput.ReadToEnd().Split( new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries );
-			process.WaitForExit();
+			string[] lines = Tool.Run( "pdfimages", "-list \"" + strPrinted + "\"" ).Split( new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries );
 			Assert.True( lines.Length > 2 );
 			Assert.All( lines.Skip( 2 ), l => Assert.StartsWith( "1", l.Trim() ) );
 		}

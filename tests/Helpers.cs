@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using Timer = System.Windows.Forms.Timer;
 using System.Windows.Forms;
 using Obbera.Base;
 using Obbera.DB;
@@ -17,12 +20,61 @@ namespace Obbera.Tests
 	/// </summary>
 	public static class TestDb
 	{
-		public static Database Create()
+		public static Database Create( string strFolder = null )
 		{
-			string strFile = Path.Combine( Path.GetTempPath(), "obbera-test-" + Guid.NewGuid().ToString( "N" ) + ".db" );
+			string strFile = Path.Combine( strFolder ?? Path.GetTempPath(), "obbera-test-" + Guid.NewGuid().ToString( "N" ) + ".db" );
 			Database database = new Database( strFile );
 			database.Execute( File.ReadAllText( Path.Combine( Path.GetDirectoryName( typeof( TestDb ).Assembly.Location ), "example.sql" ) ) );
 			return database;
+		}
+	}
+
+	/// <summary>
+	/// Programs the tests read their results with, and the printer stand-in
+	/// </summary>
+	public static class Tool
+	{
+		public static string Run( string strProgram, string strArguments )
+		{
+			ProcessStartInfo info = new ProcessStartInfo( strProgram, strArguments ) { RedirectStandardOutput = true, UseShellExecute = false };
+			using ( Process process = Process.Start( info ) )
+			{
+				string strOutput = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				return strOutput;
+			}
+		}
+
+		public static string PdfText( string strFile )
+		{
+			return Run( "pdftotext", "-layout \"" + strFile + "\" -" );
+		}
+
+		/// <summary>
+		/// Runs the action and returns the PDF file the CUPS queue wrote for it, or null
+		/// </summary>
+		public static string Printed( Action print )
+		{
+			string strOut = Regex.Match( File.ReadAllText( "/etc/cups/cups-pdf.conf" ), @"^Out\s+(\S+)", RegexOptions.Multiline ).Groups[1].Value;
+			HashSet<string> before = new HashSet<string>( Directory.GetFiles( strOut, "*.pdf" ) );
+			print();
+			for ( int i = 0; i < 40; i++ )
+			{
+				System.Threading.Thread.Sleep( 500 );
+				foreach ( string strFile in Directory.GetFiles( strOut, "*.pdf" ) )
+				{
+					if ( !before.Contains( strFile ) && Run( "pdfinfo", "\"" + strFile + "\"" ).Contains( "Pages:" ) )
+					{
+						return strFile;
+					}
+				}
+			}
+			return null;
+		}
+
+		public static string TempFile( string strExtension )
+		{
+			return Path.Combine( Path.GetTempPath(), "obbera-" + Guid.NewGuid().ToString( "N" ) + strExtension );
 		}
 	}
 

@@ -6,6 +6,21 @@ using Mono.Data.Sqlite;
 namespace Obbera.DB
 {
 	/// <summary>
+	/// Ordner einer Datenbankdatei, mit ihrer Datenbank
+	/// </summary>
+	public class DatabaseDirectory
+	{
+		public DatabaseDirectory( string strPath, Database database )
+		{
+			Path = strPath;
+			Database = database;
+		}
+
+		public string Path { get; private set; }
+		public Database Database { get; private set; }
+	}
+
+	/// <summary>
 	/// Zugang zur Datenbank: eine SQLite-Datei; eine neue Datei erhält das Schema.
 	/// </summary>
 	public class Database
@@ -32,9 +47,9 @@ namespace Obbera.DB
 		/// <summary>
 		/// Ordner der Datenbankdatei
 		/// </summary>
-		public string Directory
+		public DatabaseDirectory Directory
 		{
-			get { return Path.GetDirectoryName( m_strFileName ); }
+			get { return new DatabaseDirectory( Path.GetDirectoryName( m_strFileName ), this ); }
 		}
 
 		public void Close()

@@ -10,3 +10,15 @@ CREATE TABLE ConfigMachine (Machine TEXT, Key TEXT, Value TEXT, PRIMARY KEY (Mac
 CREATE TABLE ReportTemplate (Name TEXT PRIMARY KEY, Template TEXT, Fields TEXT DEFAULT '', LastChange TEXT);
 CREATE TABLE Logo (LogoID INTEGER PRIMARY KEY, Image BLOB);
 CREATE TABLE Formular (FormularID TEXT, Name TEXT, Value TEXT);
+INSERT INTO ReportTemplate (Name, Template, Fields, LastChange) VALUES ('MeasureData.0', '<Template>
+<Chart x="150" y="12" width="45" height="18">LOGO</Chart>
+<Text x="15" y="15" size="14" bold="1">[Print.MeasureType]</Text>
+<Text x="15" y="25">[Print.Measurement]: [MeasurementID]
+[Print.Start]: [MeasurementStartTime]    [Print.End]: [MeasurementEndTime]
+[Print.Device]: [MeasurementInstrument]    [Print.SerialNumber]: [MeasurementSerialNumber]
+[Print.Plant]: [SystemSystemIDShown] [SystemIdentifier], [SystemStreet], [SystemZIPCode] [SystemCity]
+[Print.Proprietor]: [CustomerName]
+[MeasurementRemark]</Text>
+<Chart x="15" y="60" width="180" height="80">Graph</Chart>
+<Table x="15" y="145"/>
+</Template>', '', '2000-01-01T00:00:00');

@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
 using Obbera.Base;
 using Obbera.DB;
 
@@ -34,61 +39,398 @@ namespace Obbera.Report
 	}
 
 	/// <summary>
-	/// Ein Feld einer Berichtsvorlage
+	/// Ein Textfeld einer Berichtsvorlage
 	/// </summary>
 	public class TReportField
 	{
-		public string Text { get; set; }
+		public TReportField( XmlElement element )
+		{
+			Element = element;
+		}
+
+		internal XmlElement Element { get; private set; }
+
+		/// <summary>
+		/// Text mit den Platzhaltern [Name]
+		/// </summary>
+		public string Text
+		{
+			get { return Element.InnerText; }
+		}
 	}
 
 	/// <summary>
-	/// Berichte aus Vorlagen
+	/// Zeichenfläche eines Berichts; Maße in Millimetern von der linken oberen Ecke des Blatts
+	/// </summary>
+	internal abstract class ReportCanvas
+	{
+		public const float PointsPerMM = 72f / 25.4f;
+
+		public abstract void Text( string strText, float fX, float fY, float fSize, bool bBold );
+		public abstract void Line( float fX1, float fY1, float fX2, float fY2 );
+		public abstract void Fill( RectangleF rect, Color color );
+		public abstract void Image( Image image, RectangleF rect );
+	}
+
+	/// <summary>
+	/// Zeichnen auf eine GDI-Fläche in Punkten (so liegen Text und Linien auch beim Druck über
+	/// CUPS richtig)
+	/// </summary>
+	internal class GdiCanvas : ReportCanvas
+	{
+		private Graphics m_g;
+
+		public GdiCanvas( Graphics g )
+		{
+			m_g = g;
+			m_g.PageUnit = GraphicsUnit.Point;
+		}
+
+		public override void Text( string strText, float fX, float fY, float fSize, bool bBold )
+		{
+			using ( Font font = new Font( FontFamily.GenericSansSerif, fSize, bBold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Point ) )
+			{
+				m_g.DrawString( strText, font, Brushes.Black, fX * PointsPerMM, fY * PointsPerMM );
+			}
+		}
+
+		public override void Line( float fX1, float fY1, float fX2, float fY2 )
+		{
+			using ( Pen pen = new Pen( Color.Black, 0.5f ) )
+			{
+				m_g.DrawLine( pen, fX1 * PointsPerMM, fY1 * PointsPerMM, fX2 * PointsPerMM, fY2 * PointsPerMM );
+			}
+		}
+
+		public override void Fill( RectangleF rect, Color color )
+		{
+			using ( Brush brush = new SolidBrush( color ) )
+			{
+				m_g.FillRectangle( brush, rect.X * PointsPerMM, rect.Y * PointsPerMM, rect.Width * PointsPerMM, rect.Height * PointsPerMM );
+			}
+		}
+
+		public override void Image( Image image, RectangleF rect )
+		{
+			m_g.DrawImage( image, rect.X * PointsPerMM, rect.Y * PointsPerMM, rect.Width * PointsPerMM, rect.Height * PointsPerMM );
+		}
+	}
+
+	/// <summary>
+	/// Berichte aus Vorlagen. Eine Vorlage ist XML: &lt;Template&gt; mit Elementen Text (Platzhalter
+	/// [Name] aus der Feldliste), Chart (Parameter für ChartNeeded) und Table (die Datentabelle, über
+	/// so viele Seiten wie nötig); Attribute x, y, width, height in mm, bei Text size (pt) und bold.
+	/// Text und Chart stehen auf der ersten Seite.
 	/// </summary>
 	public class TReport
 	{
+		public const float PageWidth = 210f;
+		public const float PageHeight = 297f;
+		private const float Margin = 15f;
+		private const float TableFontSize = 8f;
+		private const float RowHeight = 4.5f;
+
+		private Database m_database;
+		private string m_strName;
+		private XmlDocument m_template;
+		private List<string> m_knownFields = new List<string>();
+		private Dictionary<string, string> m_values;
+		private DataTable m_data;
+		private Dictionary<string, Bitmap> m_charts = new Dictionary<string, Bitmap>();
+		private int m_iPrintPage;
+
 		public event TChartEventHandler ChartNeeded;
 
 		public TReport( Database database )
 		{
+			m_database = database;
+			ReportFields = new List<TReportField>();
 		}
 
+		/// <summary>
+		/// Paare (erste Zeile, Anzahl Zeilen); diese Zeilen der Tabelle werden markiert
+		/// </summary>
 		public int[] Ranges { get; set; }
 		public bool NewFieldsFound { get; private set; }
 		public List<TReportField> ReportFields { get; private set; }
 
+		/// <summary>
+		/// Lädt die Vorlage aus der Datenbank; false, wenn es sie nicht gibt oder sie kein XML ist
+		/// </summary>
 		public bool ReadTemplate( string strTemplateName, ReportType type, ProgramType programType )
 		{
-			throw new NotImplementedException();
+			DataTable table = m_database.Query( "SELECT Template, Fields FROM ReportTemplate WHERE Name = @p0", strTemplateName );
+			if ( table.Rows.Count == 0 )
+			{
+				return false;
+			}
+			m_template = new XmlDocument();
+			try
+			{
+				m_template.LoadXml( Convert.ToString( table.Rows[0][0] ) );
+			}
+			catch ( XmlException )
+			{
+				return false;
+			}
+			m_strName = strTemplateName;
+			m_knownFields = new List<string>( Convert.ToString( table.Rows[0][1] ).Split( new char[] { '$' }, StringSplitOptions.RemoveEmptyEntries ) );
+			ReportFields.Clear();
+			foreach ( XmlElement element in m_template.SelectNodes( "/Template/Text" ) )
+			{
+				ReportFields.Add( new TReportField( element ) );
+			}
+			return true;
 		}
 
-		public void Print( FieldList[] fields, DataTable data, bool b )
+		/// <summary>
+		/// Speichert die Vorlage mit der Liste der bekannten Felder
+		/// </summary>
+		public void SaveTemplate( ReportType type, object reserved )
 		{
-			throw new NotImplementedException();
+			m_database.Execute( "UPDATE ReportTemplate SET Template = @p1, Fields = @p2, LastChange = @p3 WHERE Name = @p0",
+				m_strName, m_template.OuterXml, string.Join( "$", m_knownFields ), DateTime.Now.ToString( "s" ) );
+		}
+
+		/// <summary>
+		/// Übernimmt Felder und Daten für die Seiten; merkt neue Feldnamen
+		/// </summary>
+		internal void Prepare( FieldList[] fields, DataTable data )
+		{
+			m_values = new Dictionary<string, string>();
+			m_data = data;
+			m_charts.Clear();
+			FieldList list = fields[0];
+			for ( int i = 0; i < list.Count; i++ )
+			{
+				string strName = list.GetFieldName( i );
+				if ( !m_values.ContainsKey( strName ) )
+				{
+					m_values[strName] = list.GetField( i ) ?? string.Empty;
+				}
+				if ( !m_knownFields.Contains( strName ) )
+				{
+					m_knownFields.Add( strName );
+					NewFieldsFound = true;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Text mit ersetzten Platzhaltern; unbekannte Namen bleiben stehen
+		/// </summary>
+		internal string Replace( string strText )
+		{
+			int iOpen = 0;
+			while ( ( iOpen = strText.IndexOf( '[', iOpen ) ) >= 0 )
+			{
+				int iClose = strText.IndexOf( ']', iOpen );
+				string strValue;
+				if ( iClose < 0 )
+				{
+					break;
+				}
+				if ( m_values.TryGetValue( strText.Substring( iOpen + 1, iClose - iOpen - 1 ), out strValue ) )
+				{
+					strText = strText.Substring( 0, iOpen ) + strValue + strText.Substring( iClose + 1 );
+					iOpen += strValue.Length;
+				}
+				else
+				{
+					iOpen = iClose + 1;
+				}
+			}
+			return strText;
+		}
+
+		private static float Attribute( XmlElement element, string strName, float fDefault )
+		{
+			float fValue;
+			return float.TryParse( element.GetAttribute( strName ), NumberStyles.Float, CultureInfo.InvariantCulture, out fValue ) ? fValue : fDefault;
+		}
+
+		private XmlElement Table
+		{
+			get { return (XmlElement)m_template.SelectSingleNode( "/Template/Table" ); }
+		}
+
+		private int RowsOnPage( int iPage )
+		{
+			float fTop = ( iPage == 0 ) ? Attribute( Table, "y", Margin ) : Margin;
+			return Math.Max( 1, (int)( ( PageHeight - Margin - fTop ) / RowHeight ) - 1 );
+		}
+
+		/// <summary>
+		/// Anzahl der Seiten: eine, dazu die Seiten, über die die Tabelle weiterläuft
+		/// </summary>
+		internal int PageCount
+		{
+			get
+			{
+				if ( Table == null || m_data == null )
+				{
+					return 1;
+				}
+				int iPages = 1;
+				for ( int iRows = m_data.Rows.Count - RowsOnPage( 0 ); iRows > 0; iRows -= RowsOnPage( iPages++ ) )
+				{
+				}
+				return iPages;
+			}
+		}
+
+		private Bitmap GetChart( string strParameter, bool bColor )
+		{
+			Bitmap chart;
+			if ( !m_charts.TryGetValue( strParameter, out chart ) )
+			{
+				TChartEventArgs e = new TChartEventArgs( strParameter, bColor );
+				if ( ChartNeeded != null )
+				{
+					ChartNeeded( this, e );
+				}
+				chart = e.Chart;
+				m_charts[strParameter] = chart;
+			}
+			return chart;
+		}
+
+		/// <summary>
+		/// Zeichnet eine Seite
+		/// </summary>
+		internal void DrawPage( ReportCanvas canvas, int iPage, bool bColor )
+		{
+			if ( iPage == 0 )
+			{
+				foreach ( XmlElement element in m_template.DocumentElement.ChildNodes.OfType<XmlElement>() )
+				{
+					float fX = Attribute( element, "x", Margin );
+					float fY = Attribute( element, "y", Margin );
+					if ( element.Name == "Text" )
+					{
+						float fSize = Attribute( element, "size", 10f );
+						string[] lines = Replace( element.InnerText ).Split( '\n' );
+						for ( int i = 0; i < lines.Length; i++ )
+						{
+							canvas.Text( lines[i].TrimEnd( '\r' ), fX, fY + i * fSize * 0.45f, fSize, element.GetAttribute( "bold" ) == "1" );
+						}
+					}
+					else if ( element.Name == "Chart" )
+					{
+						Bitmap chart = GetChart( element.InnerText.Trim(), bColor );
+						if ( chart != null )
+						{
+							RectangleF box = new RectangleF( fX, fY, Attribute( element, "width", 50f ), Attribute( element, "height", 30f ) );
+							float fScale = Math.Min( box.Width / chart.Width, box.Height / chart.Height );
+							canvas.Image( chart, new RectangleF( box.X, box.Y, chart.Width * fScale, chart.Height * fScale ) );
+						}
+					}
+				}
+			}
+			if ( Table != null && m_data != null )
+			{
+				DrawTable( canvas, iPage );
+			}
+		}
+
+		private void DrawTable( ReportCanvas canvas, int iPage )
+		{
+			int iFirst = 0;
+			for ( int p = 0; p < iPage; p++ )
+			{
+				iFirst += RowsOnPage( p );
+			}
+			float fX = Attribute( Table, "x", Margin );
+			float fY = ( iPage == 0 ) ? Attribute( Table, "y", Margin ) : Margin;
+			float fWidth = Attribute( Table, "width", PageWidth - Margin - fX );
+			int iColumns = m_data.Columns.Count;
+			float fColumn = fWidth / Math.Max( 1, iColumns );
+			for ( int c = 0; c < iColumns; c++ )
+			{
+				canvas.Text( m_data.Columns[c].Caption, fX + c * fColumn, fY, TableFontSize, true );
+			}
+			canvas.Line( fX, fY + RowHeight, fX + fWidth, fY + RowHeight );
+			int iLast = Math.Min( m_data.Rows.Count, iFirst + RowsOnPage( iPage ) );
+			for ( int r = iFirst; r < iLast; r++ )
+			{
+				float fRow = fY + RowHeight * ( r - iFirst + 1 );
+				if ( IsInRange( r ) )
+				{
+					canvas.Fill( new RectangleF( fX, fRow + 0.2f, fWidth, RowHeight - 0.4f ), Color.LightGray );
+				}
+				for ( int c = 0; c < iColumns; c++ )
+				{
+					canvas.Text( Convert.ToString( m_data.Rows[r][c] ), fX + c * fColumn, fRow + 0.5f, TableFontSize, false );
+				}
+			}
+		}
+
+		internal bool IsInRange( int iRow )
+		{
+			for ( int i = 0; Ranges != null && i + 1 < Ranges.Length; i += 2 )
+			{
+				if ( iRow >= Ranges[i] && iRow < Ranges[i] + Ranges[i + 1] )
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Eine Seite als Bild in der gegebenen Auflösung
+		/// </summary>
+		internal Bitmap GetPageBitmap( int iPage, float fDpi )
+		{
+			Bitmap bitmap = new Bitmap( (int)( PageWidth / 25.4f * fDpi ), (int)( PageHeight / 25.4f * fDpi ) );
+			bitmap.SetResolution( fDpi, fDpi );
+			using ( Graphics g = Graphics.FromImage( bitmap ) )
+			{
+				g.Clear( Color.White );
+				DrawPage( new GdiCanvas( g ), iPage, true );
+			}
+			return bitmap;
+		}
+
+		private PrintDocument CreateDocument( FieldList[] fields, DataTable data )
+		{
+			Prepare( fields, data );
+			PrintDocument document = new PrintDocument();
+			document.DocumentName = m_strName;
+			document.BeginPrint += delegate { m_iPrintPage = 0; };
+			document.PrintPage += delegate( object sender, PrintPageEventArgs e )
+			{
+				DrawPage( new GdiCanvas( e.Graphics ), m_iPrintPage, e.PageSettings.Color );
+				m_iPrintPage++;
+				e.HasMorePages = m_iPrintPage < PageCount;
+			};
+			return document;
+		}
+
+		/// <summary>
+		/// Druckt den Bericht, nach dem Druckdialog
+		/// </summary>
+		public void Print( FieldList[] fields, DataTable data, bool bShowDialog )
+		{
+			PrintDocument document = CreateDocument( fields, data );
+			if ( bShowDialog )
+			{
+				PrintDialog dialog = new PrintDialog();
+				dialog.Document = document;
+				if ( dialog.ShowDialog() != DialogResult.OK )
+				{
+					return;
+				}
+			}
+			document.Print();
 		}
 
 		public void PreviewDialog( FieldList[] fields, DataTable data )
 		{
-			throw new NotImplementedException();
-		}
-
-		public void SaveTemplate( ReportType type, object x )
-		{
-			throw new NotImplementedException();
-		}
-	}
-
-	/// <summary>
-	/// Bericht als PDF- oder XPS-Datei
-	/// </summary>
-	public class PDFWriter
-	{
-		public PDFWriter( TReport report )
-		{
-		}
-
-		public void SavePDF( FieldList[] fields, DataTable data, string strFileName )
-		{
-			throw new NotImplementedException();
+			PrintPreviewDialog dialog = new PrintPreviewDialog();
+			dialog.Document = CreateDocument( fields, data );
+			dialog.WindowState = FormWindowState.Maximized;
+			dialog.ShowDialog();
 		}
 	}
 
