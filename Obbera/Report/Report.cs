@@ -435,16 +435,55 @@ namespace Obbera.Report
 	}
 
 	/// <summary>
-	/// Berichts-Plugins neben dem Programm
+	/// Ein Berichts-Plugin: fügt für eine Messart eigene Felder an
+	/// </summary>
+	public interface IReportPlugin
+	{
+		void AddFields( int iMeasureType, FieldList fields );
+	}
+
+	/// <summary>
+	/// Die Berichts-Plugins: Klassen, die IReportPlugin umsetzen, in den Assemblies des Ordners
+	/// "Plugins" neben dem Rahmen
 	/// </summary>
 	public class ReportPluginManager
 	{
+		private List<IReportPlugin> m_plugins = new List<IReportPlugin>();
+
 		public ReportPluginManager()
 		{
+			string strFolder = System.IO.Path.Combine( System.IO.Path.GetDirectoryName( typeof( ReportPluginManager ).Assembly.Location ), "Plugins" );
+			if ( !System.IO.Directory.Exists( strFolder ) )
+			{
+				return;
+			}
+			foreach ( string strFile in System.IO.Directory.GetFiles( strFolder, "*.dll" ) )
+			{
+				try
+				{
+					foreach ( Type type in System.Reflection.Assembly.LoadFrom( strFile ).GetTypes() )
+					{
+						if ( typeof( IReportPlugin ).IsAssignableFrom( type ) && type.IsClass && !type.IsAbstract )
+						{
+							m_plugins.Add( (IReportPlugin)Activator.CreateInstance( type ) );
+						}
+					}
+				}
+				catch ( BadImageFormatException )
+				{
+				}
+			}
 		}
 
+		/// <summary>
+		/// Jedes Plugin fügt seine Felder für die Messart an
+		/// </summary>
 		public void GetDataFromPlugin( int iMeasureType, FieldList fields )
 		{
+			foreach ( IReportPlugin plugin in m_plugins )
+			{
+				plugin.AddFields( iMeasureType, fields );
+			}
 		}
 	}
 }
