@@ -16,11 +16,6 @@ namespace Obbera.Tests
 {
 	public class FieldTests
 	{
-		private static void SetTemplate( Database database, string strName, string strTemplate )
-		{
-			database.Execute( "INSERT OR REPLACE INTO ReportTemplate (Name, Template, Fields) VALUES (@p0, @p1, '')", strName, strTemplate );
-		}
-
 		/// <summary>
 		/// The PDF the view's PDF button writes for the template of the measurement's type
 		/// </summary>
@@ -132,7 +127,7 @@ namespace Obbera.Tests
 		public void ChartsOfTheReportComeFromLogoColorBandAndGraph()
 		{
 			Database database = TestDb.Create();
-			SetTemplate( database, "MeasureData.350", "<Template><Chart>LOGO</Chart><Chart y=\"50\">3010</Chart><Chart y=\"90\">Graph</Chart></Template>" );
+			TestDb.SetTemplate( database, "MeasureData.350", "<Template><Chart>LOGO</Chart><Chart y=\"50\">3010</Chart><Chart y=\"90\">Graph</Chart></Template>" );
 			FieldList application = new FieldList();
 			application.AddField( "Heizungscheck.PunkteSumme", "64" );
 			new Measurement( database ).SetApplicationData( "M-1001", application );
@@ -166,7 +161,7 @@ namespace Obbera.Tests
 		{
 			Database database = TestDb.Create();
 			new Config( database ).setValue( "MeasureMax.350", "0" );
-			SetTemplate( database, "MeasureData.350", "<Template><Text>Highest CO [MeasurementChannel.Max.ppm_CO]</Text></Template>" );
+			TestDb.SetTemplate( database, "MeasureData.350", "<Template><Text>Highest CO [MeasurementChannel.Max.ppm_CO]</Text></Template>" );
 			using ( Host host = new Host( database, "M-1001" ) )
 			{
 				Assert.Contains( "Highest CO 250", Tool.PdfText( SavePdf( host ) ) );
@@ -178,7 +173,7 @@ namespace Obbera.Tests
 		public void ParticleReportShowsTheDeviceAverages()
 		{
 			Database database = TestDb.Create();
-			SetTemplate( database, "MeasureData.360", "<Template><Table/></Template>" );
+			TestDb.SetTemplate( database, "MeasureData.360", "<Template><Table/></Template>" );
 			database.Execute( "INSERT INTO Measurement (MeasurementID, SystemID, Type, Protocol) VALUES ('M-3002', 'S1', 360, @p0)",
 				"<Protocol><StartTime>2024-03-04T11:00:00</StartTime><EndTime>2024-03-04T11:01:00</EndTime><Cycle>30</Cycle><Channels>2</Channels>"
 				+ "<ChannelInfo1><Unit>g/m³</Unit><Name>PM</Name><ViewIdentObbera330>1</ViewIdentObbera330><AverageCalculated>0.003</AverageCalculated></ChannelInfo1>"

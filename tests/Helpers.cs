@@ -27,6 +27,11 @@ namespace Obbera.Tests
 			database.Execute( File.ReadAllText( Path.Combine( Path.GetDirectoryName( typeof( TestDb ).Assembly.Location ), "example.sql" ) ) );
 			return database;
 		}
+
+		public static void SetTemplate( Database database, string strName, string strTemplate )
+		{
+			database.Execute( "INSERT OR REPLACE INTO ReportTemplate (Name, Template, Fields) VALUES (@p0, @p1, '')", strName, strTemplate );
+		}
 	}
 
 	/// <summary>

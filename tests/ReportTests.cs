@@ -21,16 +21,11 @@ namespace Obbera.Tests
 			Host.Find<Button>( dialog, b => b.Text == "OK" ).PerformClick();
 		}
 
-		private static void SetTemplate( Database database, string strName, string strTemplate )
-		{
-			database.Execute( "INSERT OR REPLACE INTO ReportTemplate (Name, Template, Fields) VALUES (@p0, @p1, '')", strName, strTemplate );
-		}
-
 		[Fact]
 		public void TemplateDialogListsTheTemplatesAndCancelPrintsNothing()
 		{
 			Database database = TestDb.Create();
-			SetTemplate( database, "MeasureData.350", "<Template><Text>[MeasurementID]</Text></Template>" );
+			TestDb.SetTemplate( database, "MeasureData.350", "<Template><Text>[MeasurementID]</Text></Template>" );
 			using ( Host host = new Host( database, "M-1001" ) )
 			{
 				string strPrinted = Tool.Printed( () => Modal.Run( () => host.Click( "Print" ), f =>
@@ -152,7 +147,7 @@ namespace Obbera.Tests
 		public void TemplateRulesPlaceholdersPagesRangesAndNewFields()
 		{
 			Database database = TestDb.Create();
-			SetTemplate( database, "MeasureData.777", "<Template><Text x=\"15\" y=\"15\">Value [A] and [Unknown]</Text><Table x=\"15\" y=\"40\"/></Template>" );
+			TestDb.SetTemplate( database, "MeasureData.777", "<Template><Text x=\"15\" y=\"15\">Value [A] and [Unknown]</Text><Table x=\"15\" y=\"40\"/></Template>" );
 			DataTable data = new DataTable();
 			data.Columns.Add( "Time" );
 			data.Columns.Add( "Value" );
