@@ -37,7 +37,7 @@ namespace Obbera.UI.Graph
 			int[] iLefts = { 10, 180, 340, 420, 500, 570 };
 			for ( int c = 0; c < strHeads.Length; c++ )
 			{
-				Controls.Add( NewControl( new Label(), Localize.GetText( "TGraphDialogEx." + strHeads[c] ), iLefts[c], 10, 80 ) );
+				Controls.Add( NewControl( new Label(), Localize.GetText( "TGraphDialogEx." + strHeads[c] ), iLefts[c], 10, 65 ) );
 			}
 			m_checkShown = new CheckBox[iCount];
 			m_textLegend = new TextBox[iCount];
