@@ -111,7 +111,7 @@ namespace Obbera.DB
 		/// <summary>
 		/// Erste Zeile als Feldliste (Spaltenname, Wert als Text), null wenn es keine gibt
 		/// </summary>
-		internal Obbera.Base.FieldList QueryFields( string strPrefix, string strSQL, params object[] values )
+		internal Obbera.Base.FieldList QueryFields( string strSQL, params object[] values )
 		{
 			DataTable table = Query( strSQL, values );
 			if ( table.Rows.Count == 0 )
@@ -119,7 +119,7 @@ namespace Obbera.DB
 				return null;
 			}
 			Obbera.Base.FieldList fields = new Obbera.Base.FieldList();
-			AddFields( table, strPrefix, fields );
+			AddFields( table, string.Empty, fields );
 			return fields;
 		}
 

@@ -35,7 +35,7 @@ namespace Obbera.DB
 		/// </summary>
 		public FieldList GetMeasurementDetails( string strMeasurementID, bool bCheckSignature, bool bReserved )
 		{
-			FieldList fields = m_database.QueryFields( string.Empty, "SELECT * FROM Measurement WHERE MeasurementID = @p0", strMeasurementID );
+			FieldList fields = m_database.QueryFields( "SELECT * FROM Measurement WHERE MeasurementID = @p0", strMeasurementID );
 			if ( fields != null && bCheckSignature && fields.GetField( "Signature" ) != GetSignature( fields.GetField( "Protocol" ) ) )
 			{
 				return null;

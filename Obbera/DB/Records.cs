@@ -23,7 +23,7 @@ namespace Obbera.DB
 		/// </summary>
 		public FieldList GetSystemDetails( string strSystemID, bool bReserved )
 		{
-			return m_database.QueryFields( string.Empty, "SELECT * FROM System WHERE SystemID = @p0", strSystemID ) ?? new FieldList();
+			return m_database.QueryFields( "SELECT * FROM System WHERE SystemID = @p0", strSystemID ) ?? new FieldList();
 		}
 
 		/// <summary>
