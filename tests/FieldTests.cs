@@ -153,6 +153,11 @@ namespace Obbera.Tests
 				Assert.Equal( Color.Black.ToArgb(), bitmap.GetPixel( iMarker, ColorBand.BandTop + 10 ).ToArgb() );
 				Assert.NotEqual( Color.Black.ToArgb(), bitmap.GetPixel( iMarker - 20, ColorBand.BandTop + 10 ).ToArgb() );
 				Assert.NotEqual( Color.Black.ToArgb(), bitmap.GetPixel( iMarker + 20, ColorBand.BandTop + 10 ).ToArgb() );
+				// The last label's last "0" is as wide as the first label "0": nothing is cut off
+				int[] columns = Enumerable.Range( 0, ColorBand.Width ).Where( x => Enumerable.Range( ColorBand.BandTop + ColorBand.BandHeight + 5, 30 )
+					.Any( y => bitmap.GetPixel( x, y ).GetBrightness() < 0.5f ) ).ToArray();
+				System.Func<int[], int> firstRun = d => d.TakeWhile( ( x, i ) => x == d[0] + i ).Count();
+				Assert.Equal( firstRun( columns ), firstRun( columns.Reverse().Select( x => -x ).ToArray() ) );
 			}
 		}
 

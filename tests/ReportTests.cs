@@ -67,6 +67,13 @@ namespace Obbera.Tests
 					f.Close();
 				} );
 				Assert.Equal( "MeasureData.0", document.DocumentName );
+				PreviewPrintController controller = new PreviewPrintController();
+				document.PrintController = controller;
+				document.Print();
+				// The title text stands at 15 mm, 15 mm as in the printed page
+				RectangleF title = DarkBox( (Bitmap)controller.GetPreviewPageInfo()[0].Image, 100, 22 );
+				Assert.InRange( title.X, 14.5f, 17f );
+				Assert.InRange( title.Y, 14.5f, 18f );
 			}
 			string strFields = (string)database.QueryValue( "SELECT Fields FROM ReportTemplate WHERE Name = 'MeasureData.0'" );
 			Assert.Contains( "$MeasurementID$", strFields );
@@ -187,21 +194,73 @@ namespace Obbera.Tests
 			}
 		}
 
+		/// <summary>
+		/// The box, in millimetres of an A4 page, of the dark pixels left of and above the given point
+		/// </summary>
+		private static RectangleF DarkBox( Bitmap page, float fRightMM, float fBottomMM )
+		{
+			float fPerMM = page.Width / TReport.PageWidth;
+			int iLeft = int.MaxValue, iTop = int.MaxValue, iRight = -1, iBottom = -1;
+			for ( int y = 0; y < (int)( fBottomMM * fPerMM ); y++ )
+			{
+				for ( int x = 0; x < (int)( fRightMM * fPerMM ); x++ )
+				{
+					if ( page.GetPixel( x, y ).GetBrightness() < 0.5f )
+					{
+						iLeft = System.Math.Min( iLeft, x );
+						iTop = System.Math.Min( iTop, y );
+						iRight = System.Math.Max( iRight, x );
+						iBottom = System.Math.Max( iBottom, y );
+					}
+				}
+			}
+			return new RectangleF( iLeft / fPerMM, iTop / fPerMM, ( iRight - iLeft ) / fPerMM, ( iBottom - iTop ) / fPerMM );
+		}
+
 		[Fact]
-		public void DataTablePrinterContinuesOnTheNextPage()
+		public void XpsPageTextStandsWhereTheTemplatePutsIt()
+		{
+			Database database = TestDb.Create();
+			TestDb.SetTemplate( database, "MeasureData.777", "<Template><Text x=\"100\" y=\"150\">[A]</Text></Template>" );
+			TReport report = new TReport( database );
+			report.ReadTemplate( "MeasureData.777", ReportType.Measurement, ProgramType.ONLINE );
+			string strXps = Tool.TempFile( ".xps" );
+			new PDFWriter( report ).SavePDF( Fields( "A", "XX" ), null, strXps );
+			using ( ZipArchive zip = ZipFile.OpenRead( strXps ) )
+			using ( Bitmap page = new Bitmap( zip.GetEntry( "Resources/1.png" ).Open() ) )
+			{
+				RectangleF text = DarkBox( page, TReport.PageWidth, TReport.PageHeight );
+				Assert.InRange( text.X, 99.5f, 101.5f );
+				Assert.InRange( text.Y, 149.5f, 152.5f );
+				// 10 pt capitals are about 2.5 mm high
+				Assert.InRange( text.Height, 2f, 3.5f );
+			}
+		}
+
+		[Fact]
+		public void DataTablePrinterContinuesOnTheNextPageAboveABottomMargin()
 		{
 			DataTable data = new DataTable();
 			data.Columns.Add( "Time" );
-			for ( int i = 0; i < 30; i++ )
+			for ( int i = 0; i < 40; i++ )
 			{
 				data.Rows.Add( "t" + i );
 			}
 			DataTablePrinter printer = new DataTablePrinter( data, true, false );
-			using ( Bitmap page = new Bitmap( 400, 300 ) )
-			using ( Graphics g = Graphics.FromImage( page ) )
+			using ( Bitmap page = new Bitmap( 420, 594 ) )
 			{
-				Assert.True( printer.Print( g, 20 ) );
-				Assert.False( printer.Print( g, 20 ) );
+				using ( Graphics g = Graphics.FromImage( page ) )
+				{
+					g.Clear( Color.White );
+					Assert.True( printer.Print( g, 20 ) );
+				}
+				// The rows stop at least the left margin above the bottom
+				RectangleF rows = DarkBox( page, TReport.PageWidth, TReport.PageHeight );
+				Assert.True( rows.Bottom < TReport.PageHeight - rows.X + 1, rows.ToString() );
+				using ( Graphics g = Graphics.FromImage( page ) )
+				{
+					Assert.False( printer.Print( g, 20 ) );
+				}
 			}
 		}
 	}

@@ -133,7 +133,7 @@ namespace Obbera.Report
 				for ( int i = 1; i <= m_report.PageCount; i++ )
 				{
 					sbDocument.Append( "<PageContent Source=\"/Documents/1/Pages/" + i + ".fpage\"/>" );
-					using ( Bitmap page = m_report.GetPageBitmap( i - 1, XpsDpi ) )
+					using ( Bitmap page = m_report.GetPageBitmap( i - 1, XpsDpi, true ) )
 					using ( Stream stream = zip.CreateEntry( "Resources/" + i + ".png" ).Open() )
 					{
 						page.Save( stream, ImageFormat.Png );

@@ -74,23 +74,29 @@ namespace Obbera.Report
 
 	/// <summary>
 	/// Zeichnen auf eine GDI-Fläche in Punkten (so liegen Text und Linien auch beim Druck über
-	/// CUPS richtig)
+	/// CUPS richtig) oder, auf einem Bild, in dessen Pixeln (dort setzt Mono Text immer in Pixeln)
 	/// </summary>
 	internal class GdiCanvas : ReportCanvas
 	{
 		private Graphics m_g;
+		private float m_fPerMM;
 
-		public GdiCanvas( Graphics g )
+		public GdiCanvas( Graphics g ) : this( g, GraphicsUnit.Point, PointsPerMM )
+		{
+		}
+
+		public GdiCanvas( Graphics g, GraphicsUnit unit, float fPerMM )
 		{
 			m_g = g;
-			m_g.PageUnit = GraphicsUnit.Point;
+			m_g.PageUnit = unit;
+			m_fPerMM = fPerMM;
 		}
 
 		public override void Text( string strText, float fX, float fY, float fSize, bool bBold )
 		{
-			using ( Font font = new Font( FontFamily.GenericSansSerif, fSize, bBold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Point ) )
+			using ( Font font = new Font( FontFamily.GenericSansSerif, fSize / PointsPerMM * m_fPerMM, bBold ? FontStyle.Bold : FontStyle.Regular, m_g.PageUnit ) )
 			{
-				m_g.DrawString( strText, font, Brushes.Black, fX * PointsPerMM, fY * PointsPerMM );
+				m_g.DrawString( strText, font, Brushes.Black, fX * m_fPerMM, fY * m_fPerMM );
 			}
 		}
 
@@ -98,7 +104,7 @@ namespace Obbera.Report
 		{
 			using ( Pen pen = new Pen( Color.Black, 0.5f ) )
 			{
-				m_g.DrawLine( pen, fX1 * PointsPerMM, fY1 * PointsPerMM, fX2 * PointsPerMM, fY2 * PointsPerMM );
+				m_g.DrawLine( pen, fX1 * m_fPerMM, fY1 * m_fPerMM, fX2 * m_fPerMM, fY2 * m_fPerMM );
 			}
 		}
 
@@ -106,13 +112,13 @@ namespace Obbera.Report
 		{
 			using ( Brush brush = new SolidBrush( color ) )
 			{
-				m_g.FillRectangle( brush, rect.X * PointsPerMM, rect.Y * PointsPerMM, rect.Width * PointsPerMM, rect.Height * PointsPerMM );
+				m_g.FillRectangle( brush, rect.X * m_fPerMM, rect.Y * m_fPerMM, rect.Width * m_fPerMM, rect.Height * m_fPerMM );
 			}
 		}
 
 		public override void Image( Image image, RectangleF rect )
 		{
-			m_g.DrawImage( image, rect.X * PointsPerMM, rect.Y * PointsPerMM, rect.Width * PointsPerMM, rect.Height * PointsPerMM );
+			m_g.DrawImage( image, rect.X * m_fPerMM, rect.Y * m_fPerMM, rect.Width * m_fPerMM, rect.Height * m_fPerMM );
 		}
 	}
 
@@ -129,6 +135,7 @@ namespace Obbera.Report
 		private const float Margin = 15f;
 		private const float TableFontSize = 8f;
 		private const float RowHeight = 4.5f;
+		private const float PreviewDpi = 150f;
 
 		private Database m_database;
 		private string m_strName;
@@ -380,14 +387,14 @@ namespace Obbera.Report
 		/// <summary>
 		/// Eine Seite als Bild in der gegebenen Auflösung
 		/// </summary>
-		internal Bitmap GetPageBitmap( int iPage, float fDpi )
+		internal Bitmap GetPageBitmap( int iPage, float fDpi, bool bColor )
 		{
 			Bitmap bitmap = new Bitmap( (int)( PageWidth / 25.4f * fDpi ), (int)( PageHeight / 25.4f * fDpi ) );
 			bitmap.SetResolution( fDpi, fDpi );
 			using ( Graphics g = Graphics.FromImage( bitmap ) )
 			{
 				g.Clear( Color.White );
-				DrawPage( new GdiCanvas( g ), iPage, true );
+				DrawPage( new GdiCanvas( g, GraphicsUnit.Pixel, fDpi / 25.4f ), iPage, bColor );
 			}
 			return bitmap;
 		}
@@ -400,7 +407,18 @@ namespace Obbera.Report
 			document.BeginPrint += delegate { m_iPrintPage = 0; };
 			document.PrintPage += delegate( object sender, PrintPageEventArgs e )
 			{
-				DrawPage( new GdiCanvas( e.Graphics ), m_iPrintPage, e.PageSettings.Color );
+				if ( document.PrintController.IsPreview )
+				{
+					// Die Vorschau setzt Text unter Mono in Pixeln: die Seite als Bild
+					using ( Bitmap page = GetPageBitmap( m_iPrintPage, PreviewDpi, e.PageSettings.Color ) )
+					{
+						new GdiCanvas( e.Graphics ).Image( page, new RectangleF( 0, 0, PageWidth, PageHeight ) );
+					}
+				}
+				else
+				{
+					DrawPage( new GdiCanvas( e.Graphics ), m_iPrintPage, e.PageSettings.Color );
+				}
 				m_iPrintPage++;
 				e.HasMorePages = m_iPrintPage < PageCount;
 			};

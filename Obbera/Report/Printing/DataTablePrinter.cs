@@ -46,7 +46,7 @@ namespace Obbera.Report.Printing
 					}
 					fY += fLine;
 				}
-				for ( ; m_iNextRow < m_table.Rows.Count && fY + fLine <= page.Bottom; m_iNextRow++ )
+				for ( ; m_iNextRow < m_table.Rows.Count && fY + fLine <= page.Bottom - fLeft; m_iNextRow++ )
 				{
 					for ( int c = 0; c < m_table.Columns.Count; c++ )
 					{

@@ -5,7 +5,7 @@ namespace Obbera.UI.Graph
 {
 	/// <summary>
 	/// Farbband von Grün über Gelb nach Rot mit einer Marke beim Wert (0 bis 1), dem Text darüber
-	/// und den Beschriftungen gleichmäßig darunter
+	/// und den Beschriftungen gleichmäßig darunter, innerhalb der Breite des Bands
 	/// </summary>
 	public class ColorBand
 	{
@@ -50,7 +50,7 @@ namespace Obbera.UI.Graph
 					{
 						float fX = BandLeft + ( Labels.Length > 1 ? i * BandWidth / ( Labels.Length - 1f ) : 0 );
 						SizeF size = g.MeasureString( Labels[i], font );
-						g.DrawString( Labels[i], font, Brushes.Black, fX - size.Width / 2, BandTop + BandHeight + 8 );
+						g.DrawString( Labels[i], font, Brushes.Black, System.Math.Max( BandLeft, System.Math.Min( BandLeft + BandWidth - size.Width, fX - size.Width / 2 ) ), BandTop + BandHeight + 8 );
 					}
 				}
 				return bitmap;
