@@ -81,8 +81,53 @@ namespace Obbera.Tests
 			{
 				TGraph graph = host.Find<TGraph>();
 				Assert.False( graph.Items[0].Visible );
+				Assert.Equal( "CO", graph.Items[1].Legend );
 				Assert.Equal( 500.0, graph.Items[1].YMax );
 				Assert.Equal( 0.0, graph.Items[1].YMin );
+			}
+		}
+
+		[Fact]
+		public void StoredSettingsOfAnotherMeasurementOfTheTypeKeepTheCaptions()
+		{
+			Obbera.DB.Database database = TestDb.Create();
+			database.Execute( "INSERT INTO Measurement (MeasurementID, SystemID, Type, MeasureTime, EndTime, Protocol) SELECT 'M-2001', SystemID, Type, MeasureTime, EndTime, "
+				+ "replace(replace(Protocol, '<Name>FT</Name>', '<Name>Draft</Name>'), '<Name>CO</Name>', '<Name>NO</Name>') FROM Measurement WHERE MeasurementID = 'M-1001'" );
+			using ( Host host = new Host( database, "M-2001" ) )
+			{
+				Assert.Equal( "°C Draft", host.Find<TGraph>().Items[0].Legend );
+			}
+			using ( Host host = new Host( database, "M-1001" ) )
+			{
+				Assert.Equal( new[] { "°C FT", "ppm CO", "% O2" }, host.Find<TGraph>().Items.Select( i => i.Legend ) );
+			}
+		}
+
+		[Fact]
+		public void EachCurveHasItsScaleInItsColour()
+		{
+			using ( Host host = new Host( TestDb.Create(), "M-1001" ) )
+			{
+				TGraph graph = host.Find<TGraph>();
+				Assert.Equal( new[] { 12.0, 250.0 }, new[] { graph.Items[1].YMin, graph.Items[1].YMax } );
+				using ( Bitmap bitmap = graph.GetBitmap( true ) )
+				{
+					// The plot's frame is the first black pixel of the middle row; the scales stand left of it
+					int iMiddle = bitmap.Height / 2;
+					int iPlotLeft = Enumerable.Range( 0, bitmap.Width ).First( x => bitmap.GetPixel( x, iMiddle ).ToArgb() == Color.Black.ToArgb() );
+					List<Color> scales = new List<Color>();
+					for ( int x = 0; x < iPlotLeft; x++ )
+					{
+						for ( int y = 0; y < bitmap.Height; y++ )
+						{
+							scales.Add( bitmap.GetPixel( x, y ) );
+						}
+					}
+					foreach ( TGraphItem item in graph.Items )
+					{
+						Assert.Contains( scales, c => c.GetBrightness() < 0.6f && Math.Abs( c.GetHue() - item.Color.GetHue() ) < 10 && c.GetSaturation() > 0.5f );
+					}
+				}
 			}
 		}
 

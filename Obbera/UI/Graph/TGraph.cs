@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Security;
 using System.Text;
 using System.Windows.Forms;
@@ -154,8 +155,8 @@ namespace Obbera.UI.Graph
 
 		/// <summary>
 		/// Einstellungen als XML: TGraphSettings mit XAxis (Clock oder Minutes) und je Kanal
-		/// Number, AutoScale (1, oder 0 mit Min und Max), Curve (0 = nicht gezeichnet), Legend
-		/// und Color ("a,r,g,b")
+		/// Number, AutoScale (1, oder 0 mit Min und Max), Curve (0 = nicht gezeichnet), Legend (nur
+		/// wenn sie nicht die Beschriftung des Kanals ist) und Color ("a,r,g,b")
 		/// </summary>
 		public string Settings
 		{
@@ -166,7 +167,7 @@ namespace Obbera.UI.Graph
 				for ( int i = 0; i < Items.Count; i++ )
 				{
 					TGraphItem item = Items[i];
-					sb.Append( ChannelXml( i + 1, item.Autoscale, item.YMin, item.YMax, item.Curve, item.Legend, item.Color ) );
+					sb.Append( ChannelXml( i + 1, item.Autoscale, item.YMin, item.YMax, item.Curve, ( item.Legend != item.Caption ) ? item.Legend : null, item.Color ) );
 				}
 				return sb.Append( "</TGraphSettings>" ).ToString();
 			}
@@ -211,8 +212,12 @@ namespace Obbera.UI.Graph
 			{
 				strXml += "<Min>" + dMin.ToString( CultureInfo.InvariantCulture ) + "</Min><Max>" + dMax.ToString( CultureInfo.InvariantCulture ) + "</Max>";
 			}
-			return strXml + "<Curve>" + iCurve + "</Curve><Legend>" + SecurityElement.Escape( strLegend ) + "</Legend><Color>"
-				+ color.A + "," + color.R + "," + color.G + "," + color.B + "</Color></Channel>";
+			strXml += "<Curve>" + iCurve + "</Curve>";
+			if ( strLegend != null )
+			{
+				strXml += "<Legend>" + SecurityElement.Escape( strLegend ) + "</Legend>";
+			}
+			return strXml + "<Color>" + color.A + "," + color.R + "," + color.G + "," + color.B + "</Color></Channel>";
 		}
 
 		private static string Text( XmlNode node, string strName )
@@ -286,12 +291,27 @@ namespace Obbera.UI.Graph
 		}
 
 		/// <summary>
-		/// Zeichnet Legende, Achsen und Kurven; die Y-Beschriftung gilt für die erste sichtbare Kurve
+		/// Zeichnet Legende, Achsen und Kurven; links neben dem Diagramm je sichtbare Kurve eine
+		/// Spalte mit ihrer Y-Skala in ihrer Farbe
 		/// </summary>
 		private void Draw( Graphics g, Rectangle rect, bool bColor )
 		{
 			List<TGraphItem> visible = Items.FindAll( delegate( TGraphItem i ) { return i.Visible; } );
-			Rectangle plot = new Rectangle( rect.Left + 60, rect.Top + 10 + Font.Height * ( 1 + ( visible.Count - 1 ) / 4 ), rect.Width - 80, 0 );
+			Color[] colors = new Color[visible.Count];
+			string[,] strScales = new string[visible.Count, m_iTicksY + 1];
+			float[] fScaleWidths = new float[visible.Count];
+			for ( int n = 0; n < visible.Count; n++ )
+			{
+				int iGrey = (int)( visible[n].Color.R * 0.3 + visible[n].Color.G * 0.59 + visible[n].Color.B * 0.11 );
+				colors[n] = bColor ? visible[n].Color : Color.FromArgb( iGrey, iGrey, iGrey );
+				for ( int t = 0; t <= m_iTicksY; t++ )
+				{
+					strScales[n, t] = ( visible[n].YMin + t * ( visible[n].YMax - visible[n].YMin ) / m_iTicksY ).ToString( "G4" );
+					fScaleWidths[n] = Math.Max( fScaleWidths[n], g.MeasureString( strScales[n, t], Font ).Width + 8 );
+				}
+			}
+			int iScales = (int)Math.Ceiling( fScaleWidths.Sum() );
+			Rectangle plot = new Rectangle( rect.Left + 10 + iScales, rect.Top + 10 + Font.Height * ( 1 + ( visible.Count - 1 ) / 4 ), rect.Width - 30 - iScales, 0 );
 			plot.Height = rect.Bottom - 30 - plot.Top;
 			if ( plot.Width <= 0 || plot.Height <= 0 )
 			{
@@ -302,10 +322,14 @@ namespace Obbera.UI.Graph
 			{
 				float fY = plot.Bottom - t * plot.Height / (float)m_iTicksY;
 				g.DrawLine( Pens.LightGray, plot.Left, fY, plot.Right, fY );
-				if ( visible.Count > 0 )
+				float fRight = rect.Left + 10;
+				for ( int n = 0; n < visible.Count; n++ )
 				{
-					double dValue = visible[0].YMin + t * ( visible[0].YMax - visible[0].YMin ) / m_iTicksY;
-					g.DrawString( dValue.ToString( "G4" ), Font, Brushes.Black, rect.Left + 2, fY - Font.Height / 2 );
+					fRight += fScaleWidths[n];
+					using ( Brush brush = new SolidBrush( colors[n] ) )
+					{
+						g.DrawString( strScales[n, t], Font, brush, fRight - 4 - g.MeasureString( strScales[n, t], Font ).Width, fY - Font.Height / 2 );
+					}
 				}
 			}
 			for ( int t = 0; t <= 5; t++ )
@@ -313,15 +337,15 @@ namespace Obbera.UI.Graph
 				double dMinute = t * m_dMinutes / 5;
 				float fX = plot.Left + t * plot.Width / 5f;
 				string strLabel = XMinutes ? dMinute.ToString( "F1" ) : m_dateStart.AddMinutes( dMinute ).ToString( "T" );
-				g.DrawString( strLabel, Font, Brushes.Black, fX - 20, plot.Bottom + 4 );
+				float fWidth = g.MeasureString( strLabel, Font ).Width;
+				g.DrawString( strLabel, Font, Brushes.Black, Math.Min( rect.Right - fWidth, fX - fWidth / 2 ), plot.Bottom + 4 );
 			}
 			for ( int n = 0; n < visible.Count; n++ )
 			{
 				TGraphItem item = visible[n];
-				int iGrey = (int)( item.Color.R * 0.3 + item.Color.G * 0.59 + item.Color.B * 0.11 );
-				using ( Pen pen = new Pen( bColor ? item.Color : Color.FromArgb( iGrey, iGrey, iGrey ), 1.5f ) )
+				using ( Pen pen = new Pen( colors[n], 1.5f ) )
 				{
-					float fLegendX = rect.Left + 60 + ( n % 4 ) * ( rect.Width - 80 ) / 4f;
+					float fLegendX = plot.Left + ( n % 4 ) * plot.Width / 4f;
 					float fLegendY = rect.Top + 4 + ( n / 4 ) * Font.Height;
 					g.DrawLine( pen, fLegendX, fLegendY + Font.Height / 2, fLegendX + 15, fLegendY + Font.Height / 2 );
 					g.DrawString( item.Legend, Font, Brushes.Black, fLegendX + 18, fLegendY );
