@@ -111,7 +111,7 @@ namespace Obbera.Modul.Measurement
 
 				if (iColumn == -1)	//column not found
 				{
-					m_dataTable.Columns.Add("Channel " + (iColumnOffset + n + 1).ToString(), typeof(string));
+					m_dataTable.Columns.Add(new DataColumn("Channel " + (iColumnOffset + n + 1).ToString(), typeof(string)) { DefaultValue = string.Empty });
 					m_dataTable.Columns[iColumnOffset + n].Caption = strColumns[n];
 					iColumn = m_dataTable.Columns.Count - 1;
 				}

@@ -252,7 +252,7 @@ namespace Obbera.Modul.Measurement
 
 						if (iRange > 0)
 						{
-							m_fRangesStdDev[jjjj] += (float)(Math.Sqrt(fStdDevs[jjjj]) / iStdDevCounts[jjjj]);
+							m_fRangesStdDev[jjjj] += (float)Math.Sqrt(fStdDevs[jjjj] / iStdDevCounts[jjjj]);
 						}
 					}
 					else

@@ -64,6 +64,30 @@ namespace Obbera.Tests
 			}
 		}
 
+		[Fact]
+		public void FormulaColumnThatDoesNotCompileStaysEmpty()
+		{
+			Database database = TestDb.Create();
+			Config config = new Config( database );
+			foreach ( string strType in new[] { "350", "320" } )
+			{
+				config.setValueLong( "AdditionalColumns." + strType, "X" );
+				config.setValueLong( "Formula." + strType + ".X", "[ppm CO] * ;0" );
+			}
+			using ( Host host = new Host( database, "M-1001" ) )
+			{
+				host.ShowTab( "Table" );
+				Assert.Equal( new[] { "The table was copied to the clipboard." }, Modal.Run( () => host.Click( "Clipboard" ) ) );
+				Assert.EndsWith( "\t3.05\t\t", Clipboard.GetText().Split( new[] { "\r\n" }, System.StringSplitOptions.None )[3] );
+			}
+			// A single row is shown as a list of value and caption, the empty column too
+			using ( Host host = new Host( database, "M-1002" ) )
+			{
+				FieldList single = host.Find<TDisplayList>( l => l.FieldList.Count == 3 ).FieldList;
+				Assert.Equal( new[] { "", "X" }, new[] { single.GetFieldName( 2 ), single.GetField( 2 ) } );
+			}
+		}
+
 		private static bool Evaluate( string strFormula, out float fValue, params string[] variables )
 		{
 			FormulaInterpreter interpreter = new FormulaInterpreter();

@@ -77,17 +77,19 @@ namespace Obbera.Tests
 		}
 
 		[Fact]
-		public void SummaryOverAllRangesAveragesTheRangeMeans()
+		public void SummaryOverAllRangesAveragesTheRangeResults()
 		{
 			Database database = TestDb.Create();
 			database.Execute( "UPDATE Measurement SET Ranges = '1$2$4$2$0$0' WHERE MeasurementID = 'M-1001'" );
 			new Config( database ).setValue( "MeasureRanges.350", "1" );
+			new Config( database ).setValue( "MeasureStdDev.350", "1" );
 			using ( Host host = new Host( database, "M-1001" ) )
 			{
 				TDataList results = Results( host );
-				Assert.Equal( new[] { 3, 3, 6, 3, 0, 0, 9, 3 }, results.GetRanges() );
-				Assert.Equal( new[] { "Minimum of ranges", "Maximum of ranges", "Mean of ranges" }, Column( results, 0 ).Skip( 9 ) );
-				Assert.Equal( new[] { "13", "250", "73.0" }, Column( results, 2 ).Skip( 9 ) );
+				Assert.Equal( new[] { 4, 4, 8, 4, 0, 0, 12, 4 }, results.GetRanges() );
+				Assert.Equal( new[] { "Minimum of ranges", "Maximum of ranges", "Mean of ranges", "Standard deviation of ranges" }, Column( results, 0 ).Skip( 12 ) );
+				// Standard deviations of the ranges are 117.5 and 0.5
+				Assert.Equal( new[] { "118", "1", "13", "250", "73.0", "59" }, Column( results, 2 ).Where( ( v, i ) => i == 7 || i >= 11 ) );
 			}
 		}
 
