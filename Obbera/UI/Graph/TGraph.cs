@@ -327,8 +327,9 @@ namespace Obbera.UI.Graph
 				{
 					fRight += fScaleWidths[n];
 					using ( Brush brush = new SolidBrush( colors[n] ) )
+					using ( StringFormat format = new StringFormat { Alignment = StringAlignment.Far } )
 					{
-						g.DrawString( strScales[n, t], Font, brush, fRight - 4 - g.MeasureString( strScales[n, t], Font ).Width, fY - Font.Height / 2 );
+						g.DrawString( strScales[n, t], Font, brush, fRight - 4, fY - Font.Height / 2, format );
 					}
 				}
 			}
