@@ -106,6 +106,7 @@ namespace Obbera.Modul.Measurement
 			// An empty protocol shows an error and returns 0 without building any tabs.
 			if ( strMeasurementData.Length == 0 )
 			{
+				panel.ResumeLayout();
 				Cursor.Current = Cursors.Default;
 				Error.showError( m_modulPanel, m_rm, 18009 );
 				return 0;

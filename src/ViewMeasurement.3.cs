@@ -555,7 +555,7 @@ namespace Obbera.Modul.Measurement
             m_buttonPrintInfo.Location = new Point(VERTRES, iButtonTop);
             if (m_buttonExportInfo != null)
             {
-                m_buttonExportInfo.Location = new Point(VERTRES, iButtonTop);
+                m_buttonExportInfo.Location = new Point(VERTRES + 3 * iButtonStep, iButtonTop);
             }
             if (m_buttonPreviewInfo != null)
             {

@@ -107,6 +107,7 @@ namespace Obbera.Modul.Measurement
             m_fCO2max                 = float.MinValue;
             m_fO2Ref                  = float.MinValue;
             m_fHCT                    = float.MinValue;
+            m_strHCTUnit              = String.Empty;
             m_iOilDerivate            = int.MinValue;
             m_iUserFuel               = int.MinValue;
             m_iFuelIsGas              = int.MinValue;

@@ -112,7 +112,7 @@ namespace Obbera.Modul.Measurement
 				if (iColumn == -1)	//column not found
 				{
 					m_dataTable.Columns.Add(new DataColumn("Channel " + (iColumnOffset + n + 1).ToString(), typeof(string)) { DefaultValue = string.Empty });
-					m_dataTable.Columns[iColumnOffset + n].Caption = strColumns[n];
+					m_dataTable.Columns[m_dataTable.Columns.Count - 1].Caption = strColumns[n];
 					iColumn = m_dataTable.Columns.Count - 1;
 				}
 
@@ -582,6 +582,8 @@ namespace Obbera.Modul.Measurement
 					m_dataTablePrinter = new DataTablePrinter(m_dataTable, true, false);
 
 					previewDialog.ShowDialog();
+					previewDialog.Dispose();
+					printDocument.Dispose();
 
 					return;
 				}
@@ -640,16 +642,16 @@ namespace Obbera.Modul.Measurement
 			//copy caption row
 			string strTime;
 			// Scans upward from the last row for the first row whose first cell parses as a date.
-			// An empty table, or one with no such row, drives the index below zero and the row
-			// lookup throws.
+			// Without such a row the scan stops at the first row, and an empty table leaves the
+			// index at -1, so the time column gets a dash.
 			int iRow = dataIn.Rows.Count;
 			DateTime dateTime = new DateTime();
 			do
 			{
 				iRow--;
-				strTime = dataIn.Rows[iRow][0].ToString();
+				strTime = (iRow >= 0) ? dataIn.Rows[iRow][0].ToString() : String.Empty;
 			}
-			while (!DateTime.TryParse(strTime, out dateTime));
+			while (iRow > 0 && !DateTime.TryParse(strTime, out dateTime));
 			for (int i = 0; i < dataIn.Columns.Count; i++)
 			{
 				//try to interpret cell content as uint for index
@@ -686,7 +688,7 @@ namespace Obbera.Modul.Measurement
 				{
 					// Columns without an identifier: the time column takes the time of the row
 					// found above, and the others get a dash.
-					if (i == 0)	//time column
+					if (i == 0 && iRow >= 0)	//time column
 					{
 						dataRow[i] = dataIn.Rows[iRow][i];	//just copy raw text
 					}
@@ -784,82 +786,86 @@ namespace Obbera.Modul.Measurement
 				return;
 				
 			m_bActualizingFields = true;
-
-			string strKey = "InputFields." + m_iType;
-
-			Obbera.DB.Config dbConfig = new Obbera.DB.Config(m_database);
-			string strDefinition = dbConfig.getValueLongMachine(strKey, string.Empty);
-
-			if (strDefinition.Length > 0)
+			try
 			{
-				Obbera.Base.FormulaInterpreter formulaInterpreter= new Obbera.Base.FormulaInterpreter();
+				string strKey = "InputFields." + m_iType;
 
-				FieldList fieldListOut = new FieldList();
-				FieldList fieldListIn = new FieldList();
+				Obbera.DB.Config dbConfig = new Obbera.DB.Config(m_database);
+				string strDefinition = dbConfig.getValueLongMachine(strKey, string.Empty);
 
-				string[] strElements = strDefinition.Split('$');
-
-				int iElement;
-				// The definition holds groups of four '$'-separated parts: unused here, output
-				// field name, formula, decimal places. A trailing incomplete group is ignored.
-				// Example: "x$Total$A+B$2" with A+B = 3.14159 fills Total with "3.14".
-				for (iElement = 0; iElement < (strElements.Length / 4); iElement++)
+				if (strDefinition.Length > 0)
 				{
-					float fValue = 0;
-					if (strElements[4 * iElement + 2].Length > 0)
+					Obbera.Base.FormulaInterpreter formulaInterpreter= new Obbera.Base.FormulaInterpreter();
+
+					FieldList fieldListOut = new FieldList();
+					FieldList fieldListIn = new FieldList();
+
+					string[] strElements = strDefinition.Split('$');
+
+					int iElement;
+					// The definition holds groups of four '$'-separated parts: unused here, output
+					// field name, formula, decimal places. A trailing incomplete group is ignored.
+					// Example: "x$Total$A+B$2" with A+B = 3.14159 fills Total with "3.14".
+					for (iElement = 0; iElement < (strElements.Length / 4); iElement++)
 					{
-						// Variables are rebuilt for each element from the summary plus the current
-						// inputs. Outputs are filled only after the loop, so no formula sees
-						// another formula's result from this pass.
-						fieldListIn.Clear();
-						for (int iField = 0; iField < m_fieldsSummary.Count; iField++)
+						float fValue = 0;
+						if (strElements[4 * iElement + 2].Length > 0)
 						{
-							fieldListIn.AddField(m_fieldsSummary.GetFieldName(iField), m_fieldsSummary.GetField(iField));
-						}
+							// Variables are rebuilt for each element from the summary plus the current
+							// inputs. Outputs are filled only after the loop, so no formula sees
+							// another formula's result from this pass.
+							fieldListIn.Clear();
+							for (int iField = 0; iField < m_fieldsSummary.Count; iField++)
+							{
+								fieldListIn.AddField(m_fieldsSummary.GetFieldName(iField), m_fieldsSummary.GetField(iField));
+							}
 
-                        // provide inputs as variables for the formula
-                        if (m_entryInputFields != null)
-                        {
-                            m_entryInputFields.Read(fieldListIn);
-                        }
+                            // provide inputs as variables for the formula
+                            if (m_entryInputFields != null)
+                            {
+                                m_entryInputFields.Read(fieldListIn);
+                            }
 
-						formulaInterpreter.Variables = fieldListIn;
-						// An empty formula, or one that fails to evaluate, leaves its output field
-						// out of the fill.
-						if (formulaInterpreter.Evaluate(strElements[4 * iElement + 2], ref fValue))
-						{
-							fieldListOut.AddField(strElements[4 * iElement + 1],
-								fValue.ToString("F" + strElements[4 * iElement + 3], NumberFormatInfo.CurrentInfo));
+							formulaInterpreter.Variables = fieldListIn;
+							// An empty formula, or one that fails to evaluate, leaves its output field
+							// out of the fill.
+							if (formulaInterpreter.Evaluate(strElements[4 * iElement + 2], ref fValue))
+							{
+								fieldListOut.AddField(strElements[4 * iElement + 1],
+									fValue.ToString("F" + strElements[4 * iElement + 3], NumberFormatInfo.CurrentInfo));
+							}
 						}
 					}
-				}
 
-                // fill results
-                if (m_entryInputFields != null)
-                {
-                    m_entryInputFields.Fill(fieldListOut);
-                }
+                    // fill results
+                    if (m_entryInputFields != null)
+                    {
+                        m_entryInputFields.Fill(fieldListOut);
+                    }
 
-				//recalculate "calculated" aggregates: append custom columns
-				AddAditionalColumns();
+					//recalculate "calculated" aggregates: append custom columns
+					AddAditionalColumns();
 
-				//update view
-				try
-				{
-					m_listData.DataSet = m_dataSet;
-					if (m_iRanges != null)
-						m_listData.SetRanges(m_iRanges);
+					//update view
+					try
+					{
+						m_listData.DataSet = m_dataSet;
+						if (m_iRanges != null)
+							m_listData.SetRanges(m_iRanges);
 
-					FillResults();
-				}
-				catch (Exception ex)
-				{
-                    // View update errors are shown in a message box.
-                    MessageBox.Show(ex.Message);
+						FillResults();
+					}
+					catch (Exception ex)
+					{
+                        // View update errors are shown in a message box.
+                        MessageBox.Show(ex.Message);
+					}
 				}
 			}
-
-			m_bActualizingFields = false;
+			finally
+			{
+				m_bActualizingFields = false;
+			}
 
 			return;
 		}

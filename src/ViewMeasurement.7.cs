@@ -624,6 +624,12 @@ namespace Obbera.Modul.Measurement
         private void PrintBitmapPage(object sender, PrintPageEventArgs ev)
         {
             Bitmap memoryImage = m_graph.GetBitmap(true);
+            if (memoryImage == null)
+            {
+                Error.showError(m_modulPanel, m_rm, ErrorID.ERR_CANNOT_SAVE_GRAPH);
+                ev.Cancel = true;
+                return;
+            }
             Graphics g = ev.Graphics;
             RectangleF margins = ev.MarginBounds;
             // Each ratio is bitmap pixels per unit of the printable area. Dividing both sides by

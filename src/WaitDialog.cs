@@ -22,6 +22,7 @@ namespace Obbera.Modul.Measurement
 			MinimizeBox = false;
 			ShowInTaskbar = false;
 			this.Size = new Size(370, 220);
+			StartPosition = FormStartPosition.Manual;
 			// The centering uses the same 370 x 220 as Size, so both must change together to keep
 			// the dialog centered on the primary monitor.
 			this.Left = (SystemInformation.PrimaryMonitorSize.Width - 370) / 2;

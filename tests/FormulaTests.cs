@@ -62,6 +62,12 @@ namespace Obbera.Tests
 				TDataList results = host.Find<TDataList>( l => l.Dock == DockStyle.Fill );
 				Assert.Equal( "1000", results.Items[1].SubItems[4].Text );
 			}
+			// an existing column before a new one
+			config.setValueLong( "AdditionalColumns.350", "ppm CO$ppm COx" );
+			using ( Host host = new Host( database, "M-1001" ) )
+			{
+				Assert.Equal( "ppm COx", host.Find<TDataList>( l => l.Dock == DockStyle.Top ).Columns[4].Text );
+			}
 		}
 
 		[Fact]

@@ -70,6 +70,10 @@ namespace Obbera.Tests
 			List<string> messages = Modal.Run( () => host = new Host( database, "M-1001" ) );
 			Assert.Equal( new[] { "The measurement holds no data." }, messages );
 			Assert.Null( host.Find<UltraTabControl>() );
+			// the panel's layout is not left suspended
+			Label label = new Label { Dock = DockStyle.Fill };
+			host.Form.ModulPanel.Controls.Add( label );
+			Assert.Equal( host.Form.ModulPanel.ClientSize, label.Size );
 			host.Dispose();
 		}
 
