@@ -112,8 +112,8 @@ namespace Obbera.Modul.Measurement
 				if (iColumn == -1)	//column not found
 				{
 					m_dataTable.Columns.Add(new DataColumn("Channel " + (iColumnOffset + n + 1).ToString(), typeof(string)) { DefaultValue = string.Empty });
-					m_dataTable.Columns[m_dataTable.Columns.Count - 1].Caption = strColumns[n];
 					iColumn = m_dataTable.Columns.Count - 1;
+					m_dataTable.Columns[iColumn].Caption = strColumns[n];
 				}
 
 				string strKey = "Formula." + m_iType + "." + strColumns[n];
