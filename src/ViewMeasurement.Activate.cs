@@ -113,7 +113,7 @@ namespace Obbera.Modul.Measurement
 			}
 
 			m_tabControlData = new UltraTabControl();
-			m_tabControlData.Top = VERTRES;
+			m_tabControlData.Top = 10;
 			m_tabControlData.Left = 5;
 			m_tabControlData.Width = m_modulPanel.Width - 16;
 			m_tabControlData.Height = m_modulPanel.Height - 20;
@@ -158,7 +158,7 @@ namespace Obbera.Modul.Measurement
 			if ( strMeasurementData.Length > 100000 )
 			{
 				progressBoxData = new TInfoBox( Localize.GetText( m_rm, "WaitPrepareData" ),
-					VERTRES, VERTRES, tabInfo.TabPage.Width - 20, 80 );
+					10, 10, tabInfo.TabPage.Width - 20, 80 );
 				tabInfo.TabPage.Controls.Add( progressBoxData );
 				
 				bProgressActive = true;
@@ -264,7 +264,7 @@ namespace Obbera.Modul.Measurement
 				// The X axis runs in minutes from the start time to m_timeEnd.
 				TimeSpan timeSpan = m_timeEnd - dtStarting;
 				m_graph.SetScaleX( dtStarting, timeSpan.TotalMinutes );								
-				m_graph.TicksY = VERTRES;
+				m_graph.TicksY = 10;
 
 				// Column 0 holds the timestamp; every later column becomes one graph series.
 				for ( int i = 1; i < m_dataTable.Columns.Count; i++ )
@@ -514,8 +514,8 @@ namespace Obbera.Modul.Measurement
 			//Tabellendaten fertig machen für nur 1 Datensatz
 			m_scrollPanel = new Panel();
 			m_scrollPanel.BackColor = Color.Transparent;
-			m_scrollPanel.Left = VERTRES;
-			m_scrollPanel.Top = VERTRES;
+			m_scrollPanel.Left = 10;
+			m_scrollPanel.Top = 10;
 			m_scrollPanel.AutoScroll = true;
 			tabTable.TabPage.Controls.Add( m_scrollPanel );
 
@@ -536,10 +536,10 @@ namespace Obbera.Modul.Measurement
 				DataRow row = m_dataTable.Rows[0];
 				TLabel labelTime = new TLabel();
 				labelTime.Text = Localize.GetText( m_rm, "DateTime.Text" ) + ": " + row[0];
-				labelTime.Left = VERTRES;
-				labelTime.Top = VERTRES;
+				labelTime.Left = 10;
+				labelTime.Top = 10;
 				tabTable.TabPage.Controls.Add( labelTime );
-				m_scrollPanel.Left = VERTRES;
+				m_scrollPanel.Left = 10;
 				m_scrollPanel.Top = labelTime.Bottom + 5;
 
 				for ( int d = 1; d < m_dataTable.Columns.Count; d++ )
@@ -779,7 +779,7 @@ namespace Obbera.Modul.Measurement
 			}
 
 			m_displayInfo = new TDisplayList();
-			m_displayInfo.Location = new System.Drawing.Point( VERTRES, VERTRES );
+			m_displayInfo.Location = new System.Drawing.Point( 10, 10 );
 			if ( m_strType != string.Empty )
 			{
 				m_displayInfo.AddLine( m_rm.GetString( "Label.Type.Text" ), m_strType );
@@ -1342,7 +1342,7 @@ namespace Obbera.Modul.Measurement
 				m_panelInfo.Controls.Add( m_displayInfo );
 				//add remark and textbox
 				TLabel labelRemark = new TLabel(Localize.GetText( m_rm, "Label.Remark.Text" ),
-					m_displayInfo.Left, m_displayInfo.Bottom + VERTRES );
+					m_displayInfo.Left, m_displayInfo.Bottom + 10 );
 				// The remark label and box, like the child measurement list, are created hidden.
 				// They are shown only at the end, after layout has resumed and the progress box is
 				// gone.
@@ -1371,7 +1371,7 @@ namespace Obbera.Modul.Measurement
 				if ( m_entryInputFields != null )
 				{
 					//Create list for data of textboxes					
-					m_entryInputFields.Top = VERTRES;
+					m_entryInputFields.Top = 10;
 					m_entryInputFields.Left = m_displayInfo.Right + 30;
 					GetSummaryFields();
 					ActualizeFields(this, EventArgs.Empty);

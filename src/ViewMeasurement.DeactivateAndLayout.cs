@@ -492,7 +492,7 @@ namespace Obbera.Modul.Measurement
         /// </summary>
         private void OnResize(object sender, EventArgs e)
         {
-            m_tabControlData.Location = new Point(5, VERTRES);
+            m_tabControlData.Location = new Point(5, 10);
             m_tabControlData.Size = new Size(m_modulPanel.Width - 16, m_modulPanel.Height - 20);
 
             // Width is capped at 500. Example: a panel 800 wide gives 760, capped to 500, while a
@@ -521,7 +521,7 @@ namespace Obbera.Modul.Measurement
 
             if (m_graph != null)
             {
-                m_graph.Location = new Point(VERTRES, VERTRES);
+                m_graph.Location = new Point(10, 10);
                 m_graph.Size = new Size(m_modulPanel.Width - 40, m_modulPanel.Height - 110);
             }
 
@@ -536,7 +536,7 @@ namespace Obbera.Modul.Measurement
                 }
 
                 m_scrollPanel.Width = iScrollWidth;
-                m_panelData.Location = new Point(VERTRES, VERTRES);
+                m_panelData.Location = new Point(10, 10);
                 m_panelData.Size = new Size(m_modulPanel.Width - 40, m_modulPanel.Height - 110);
                 // m_splitPos is the height kept below the data list inside m_panelData.
                 m_listData.Height = m_panelData.Height - m_splitPos;
@@ -549,26 +549,26 @@ namespace Obbera.Modul.Measurement
             int iButtonTop = m_tabControlData.Height - 37 - m_buttonPrintInfo.Height;
             int iButtonStep = m_buttonPrintInfo.Width + 15;
 
-            m_panelInfo.Height = iButtonTop - m_panelInfo.Top - VERTRES;
+            m_panelInfo.Height = iButtonTop - m_panelInfo.Top - 10;
             m_panelInfo.Width = m_tabControlData.Width;
 
-            m_buttonPrintInfo.Location = new Point(VERTRES, iButtonTop);
+            m_buttonPrintInfo.Location = new Point(10, iButtonTop);
             if (m_buttonExportInfo != null)
             {
-                m_buttonExportInfo.Location = new Point(VERTRES + 3 * iButtonStep, iButtonTop);
+                m_buttonExportInfo.Location = new Point(10 + 3 * iButtonStep, iButtonTop);
             }
             if (m_buttonPreviewInfo != null)
             {
-                m_buttonPreviewInfo.Location = new Point(VERTRES + iButtonStep, iButtonTop);
+                m_buttonPreviewInfo.Location = new Point(10 + iButtonStep, iButtonTop);
             }
             if (m_buttonPDFInfo != null)
             {
-                m_buttonPDFInfo.Location = new Point(VERTRES + 2 * iButtonStep, iButtonTop);
+                m_buttonPDFInfo.Location = new Point(10 + 2 * iButtonStep, iButtonTop);
             }
 
             // Graph buttons are packed left to right. Missing buttons are skipped without leaving
             // a gap.
-            int iLeft = VERTRES;
+            int iLeft = 10;
             if (m_buttonPrintGraphics != null)
             {
                 m_buttonPrintGraphics.Location = new Point(iLeft, iButtonTop);
@@ -606,7 +606,7 @@ namespace Obbera.Modul.Measurement
             }
 
             // Table buttons restart at the left edge and use the same row as the graph buttons.
-            iLeft = VERTRES;
+            iLeft = 10;
             if (m_buttonPrintTable != null)
             {
                 m_buttonPrintTable.Location = new Point(iLeft, iButtonTop);

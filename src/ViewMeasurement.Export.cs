@@ -1044,9 +1044,9 @@ namespace Obbera.Modul.Measurement
             if (m_dataResults.Rows.Count > 0)
             {
                 // The splitter height allows one line of font height plus 2 pixels for each result
-                // row, plus two extra lines and VERTRES. For example, a font height of 13 with 4
-                // rows gives 15 * 6 + VERTRES.
-                m_splitPos = (m_listResults.Font.Height + 2) * (m_dataResults.Rows.Count + 2) + VERTRES;
+                // row, plus two extra lines and 10 pixels. For example, a font height of 13 with 4
+                // rows gives 15 * 6 + 10.
+                m_splitPos = (m_listResults.Font.Height + 2) * (m_dataResults.Rows.Count + 2) + 10;
             }
             else
             {

@@ -297,7 +297,7 @@ namespace Obbera.Modul.Measurement
 
 			//Metrics
 			IntPtr hdc = g.GetHdc();
-			int pixHoehe = GetDeviceCaps(hdc, 8);	//get device width
+			int pixWidth = GetDeviceCaps(hdc, HORZRES);	//get device width
 			g.ReleaseHdc(hdc);
 
 			SizeF txf10 = ev.Graphics.MeasureString("ABCDEFGHIJ", font);
@@ -372,7 +372,7 @@ namespace Obbera.Modul.Measurement
 
 				// Width left for values: page width minus left margin, widest label and a 10 pixel
 				// gap.
-				float eFieldLength = pixHoehe - eBorderLeft - iMaxDescr - 10;
+				float eFieldLength = pixWidth - eBorderLeft - iMaxDescr - 10;
 
 
 				for (int n = 0; n < iCount; n++)
@@ -573,8 +573,8 @@ namespace Obbera.Modul.Measurement
 					previewDialog.Document = printDocument;
 					previewDialog.UseAntiAlias = true;
 
-					previewDialog.Width = SystemInformation.PrimaryMonitorMaximizedWindowSize.Width - VERTRES;
-					previewDialog.Height = SystemInformation.PrimaryMonitorMaximizedWindowSize.Height - VERTRES;
+					previewDialog.Width = SystemInformation.PrimaryMonitorMaximizedWindowSize.Width - 10;
+					previewDialog.Height = SystemInformation.PrimaryMonitorMaximizedWindowSize.Height - 10;
 					previewDialog.StartPosition = FormStartPosition.CenterParent;
 					previewDialog.FormBorderStyle = FormBorderStyle.Sizable;
 
