@@ -286,7 +286,7 @@ namespace Obbera.Modul.Measurement
 						try
 						{
 							DateTime dtRow = DateTime.Parse( row[0] as string );
-							TimeSpan timeSpan2 = dtRow - dtStarting;
+							TimeSpan timeSpanRow = dtRow - dtStarting;
 							string strValue = ( string ) row[i];
 							if ( strValue.StartsWith( "*" ) )
 							{
@@ -304,7 +304,7 @@ namespace Obbera.Modul.Measurement
 								{
 									dMax = dValue;
 								}
-								alValues.Add( ( double )timeSpan2.TotalMinutes );
+								alValues.Add( timeSpanRow.TotalMinutes );
 								alValues.Add( dValue );
 							}
 						}
@@ -411,22 +411,22 @@ namespace Obbera.Modul.Measurement
 			{
 				// The range text is a '$'-separated list of integers. A non-numeric entry makes
 				// Convert.ToInt32 throw, and nothing in this method catches that.
-				string[] strRanges2 = strCurrentRanges.Split( '$' );
-				if ( strRanges2 != null )
+				string[] strRangeParts = strCurrentRanges.Split( '$' );
+				if ( strRangeParts != null )
 				{
-					m_iRanges = new int[ strRanges2.Length ];
-					for ( int i = 0; i < strRanges2.Length; i++ )
+					m_iRanges = new int[ strRangeParts.Length ];
+					for ( int i = 0; i < strRangeParts.Length; i++ )
 					{
 						if ( i < m_iRanges.Length )
 						{
-							m_iRanges[i] = Convert.ToInt32( strRanges2[i] );
+							m_iRanges[i] = Convert.ToInt32( strRangeParts[i] );
 						}
 					}
 					// Ranges are read as pairs of start row and row count. A pair whose start is
 					// at or past the row count becomes 0,0, and a count that runs past the end is
 					// cut to fit. With 50 rows, 40$20 becomes 40$10 and 60$5 becomes 0$0. A
 					// trailing odd value is left as read.
-					for ( int i = 0; i < strRanges2.Length / 2; i++ )
+					for ( int i = 0; i < strRangeParts.Length / 2; i++ )
 					{
 						if ( m_iRanges[2*i] >= m_dataTable.Rows.Count )
 						{
@@ -620,7 +620,7 @@ namespace Obbera.Modul.Measurement
 
 			// Daten für Protokollseite 1 erfassen
 			// sichtprüfung, gerätegeprüft, servicefähigkeit am ende
-			switch ( (Obbera.Instrument.VisualInspection)m_iVisualInspection )
+			switch ( m_iVisualInspection )
 			{
 				case Obbera.Instrument.VisualInspection.NONE:
 					m_strVisualInspection = Localize.GetText( m_rm, "VisualInspection.None" );
@@ -632,7 +632,7 @@ namespace Obbera.Modul.Measurement
 					m_strVisualInspection = Localize.GetText( m_rm, "VisualInspection.No" );
 					break;
 			}
-			switch ( (Obbera.Instrument.Serviceability)m_iServiceability )
+			switch ( m_iServiceability )
 			{
 				case Obbera.Instrument.Serviceability.NONE:
 					m_strServiceability = Localize.GetText( m_rm, "Serviceability.None" );
@@ -817,7 +817,7 @@ namespace Obbera.Modul.Measurement
 					m_requiredPeriod = new TimeSpan( lRequiredPeriod );
 					m_displayInfo.AddLine( m_rm.GetString( "Label.RequiredPeriod.Text" ), m_requiredPeriod.ToString() );
 				}
-				m_displayInfo.AddLine( m_rm.GetString( "Label.Count.Text" ), ( ( int )m_dataTable.Rows.Count ).ToString() );
+				m_displayInfo.AddLine( m_rm.GetString( "Label.Count.Text" ), m_dataTable.Rows.Count.ToString() );
 			}
 			else
 			{
@@ -863,12 +863,12 @@ namespace Obbera.Modul.Measurement
 			if ( m_iStabilizationTime >= 0 )
 			{
 				m_displayInfo.AddLine( Localize.GetText( m_rm, "Label.StabilizationTime.Text" )
-									   , TimeSpan.FromSeconds( (double)m_iStabilizationTime ).ToString() );
+									   , TimeSpan.FromSeconds( m_iStabilizationTime ).ToString() );
 			}
 			if ( m_iStabilizationTimeRequired >= 0 )
 			{
 				m_displayInfo.AddLine( Localize.GetText( m_rm, "Label.StabilizationTimeRequired.Text" )
-									   , TimeSpan.FromSeconds( (double)m_iStabilizationTimeRequired ).ToString() );
+									   , TimeSpan.FromSeconds( m_iStabilizationTimeRequired ).ToString() );
 			}
 			if ( m_iMeasureTime > 0 )
 			{

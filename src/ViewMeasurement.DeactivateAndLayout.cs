@@ -122,25 +122,25 @@ namespace Obbera.Modul.Measurement
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.FluegasTemp.Text") + "</Legend>";
                         // Colour is four comma-separated components, with the first always 255
                         // here.
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 0.ToString() + ',' + 192.ToString() + ',' + 0.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,0,192,0</Color>";
                     }
                     else if (strCaption == strTeAu)
                     {
                         strGraphSettings += "<Curve>2</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.OutsideTemp.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 255.ToString() + ',' + 0.ToString() + ',' + 255.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,255,0,255</Color>";
                     }
                     else if (strCaption == strVoKe)
                     {
                         strGraphSettings += "<Curve>3</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.FlowTemp.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 255.ToString() + ',' + 0.ToString() + ',' + 0.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,255,0,0</Color>";
                     }
                     else if (strCaption == strRuKe)
                     {
                         strGraphSettings += "<Curve>4</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.ReturnTemp.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 0.ToString() + ',' + 0.ToString() + ',' + 255.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,0,0,255</Color>";
                     }
                     else
                     {
@@ -177,25 +177,25 @@ namespace Obbera.Modul.Measurement
                     {
                         strGraphSettings += "<Curve>1</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.FluegasTemp.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 255.ToString() + ',' + 153.ToString() + ',' + 0.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,255,153,0</Color>";
                     }
                     else if (strCaption == strVoSP)
                     {
                         strGraphSettings += "<Curve>2</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.FlowStorage.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 0.ToString() + ',' + 200.ToString() + ',' + 0.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,0,200,0</Color>";
                     }
                     else if (strCaption == strRuSP)
                     {
                         strGraphSettings += "<Curve>3</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.ReturnStorage.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 255.ToString() + ',' + 0.ToString() + ',' + 0.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,255,0,0</Color>";
                     }
                     else if (strCaption == strVoKe)
                     {
                         strGraphSettings += "<Curve>4</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.FlowTemp.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 0.ToString() + ',' + 0.ToString() + ',' + 255.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,0,0,255</Color>";
                     }
                     else
                     {
@@ -214,8 +214,8 @@ namespace Obbera.Modul.Measurement
                 strGraphSettings += "<TGraphSettings>";
                 strGraphSettings += "<XAxis>Clock</XAxis>";
 
-                string strVoSP = "°C " + Obbera.Base.Localize.GetText(m_rm, "Label.VoSy.Text");
-                string strRuSP = "°C " + Obbera.Base.Localize.GetText(m_rm, "Label.RuSy.Text");
+                string strVoSy = "°C " + Obbera.Base.Localize.GetText(m_rm, "Label.VoSy.Text");
+                string strRuSy = "°C " + Obbera.Base.Localize.GetText(m_rm, "Label.RuSy.Text");
                 string strFlow = "kW " + Obbera.Base.Localize.GetText(m_rm, "Label.Flow.Text");
 
                 for (int i = 1; i < m_dataTable.Columns.Count; i++)
@@ -225,23 +225,23 @@ namespace Obbera.Modul.Measurement
                     strGraphSettings += "<AutoScale>1</AutoScale>";
                     string strCaption = m_dataTable.Columns[i].Caption;
 
-                    if (strCaption == strVoSP)
+                    if (strCaption == strVoSy)
                     {
                         strGraphSettings += "<Curve>2</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.VoSy.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 255.ToString() + ',' + 153.ToString() + ',' + 0.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,255,153,0</Color>";
                     }
-                    else if (strCaption == strRuSP)
+                    else if (strCaption == strRuSy)
                     {
                         strGraphSettings += "<Curve>4</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.RuSy.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 0.ToString() + ',' + 255.ToString() + ',' + 0.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,0,255,0</Color>";
                     }
                     else if (strCaption == strFlow)
                     {
                         strGraphSettings += "<Curve>1</Curve>";
                         strGraphSettings += "<Legend>" + Obbera.Base.Localize.GetText(m_rm, "Legend.Flow.Text") + "</Legend>";
-                        strGraphSettings += "<Color>" + 255.ToString() + ',' + 0.ToString() + ',' + 0.ToString() + ',' + 255.ToString() + "</Color>";
+                        strGraphSettings += "<Color>255,0,0,255</Color>";
                     }
                     else
                     {

@@ -120,20 +120,20 @@ namespace Obbera.Modul.Measurement
                 // The localized range label carries a "#" placeholder that becomes the range
                 // number 1 to 3. The field name is therefore built from the localized text and
                 // depends on the UI language.
-                string strStart2 = strStart + " " + strRange;
-                string strEnd2 = strEnd + " " + strRange;
+                string strStartLabel = strStart + " " + strRange;
+                string strEndLabel = strEnd + " " + strRange;
                 int iLen = this.m_iRanges[2 * i + 1];
                 // A range with length 0 is treated as unused and produces no fields.
                 if (iLen > 0)
                 {
                     int iStart = this.m_iRanges[2 * i];
-                    strStart2 = strStart2.Replace("#", (i + 1).ToString());
-                    strEnd2 = strEnd2.Replace("#", (i + 1).ToString());
-                    dataFieldPages[0].AddField(strStart2, this.m_dataTable.Rows[iStart][0].ToString());
+                    strStartLabel = strStartLabel.Replace("#", (i + 1).ToString());
+                    strEndLabel = strEndLabel.Replace("#", (i + 1).ToString());
+                    dataFieldPages[0].AddField(strStartLabel, this.m_dataTable.Rows[iStart][0].ToString());
                     // The end is the last row inside the range, not one past it. For example,
                     // start 10 and length 5 gives rows 10 to 14, so the end time comes from row
                     // 14.
-                    dataFieldPages[0].AddField(strEnd2, this.m_dataTable.Rows[iStart + iLen - 1][0].ToString());
+                    dataFieldPages[0].AddField(strEndLabel, this.m_dataTable.Rows[iStart + iLen - 1][0].ToString());
                 }
             }
         }
@@ -223,18 +223,18 @@ namespace Obbera.Modul.Measurement
             {
                 // The leakage rate always shows one decimal, for example 1.25 becomes "1.3"
                 // (culture-specific separator).
-                string str = this.m_fLeakageRate.ToString("F1");
+                string strLeakageRate = this.m_fLeakageRate.ToString("F1");
                 // Undefined or any other pipeline type writes no leakage field.
                 switch (this.m_iPipelineType)
                 {
                     case PipelineType.SupplyLine:
-                        dataFieldPages[0].SetField("LeakageLiterPerHourSupplyLine", str);
+                        dataFieldPages[0].SetField("LeakageLiterPerHourSupplyLine", strLeakageRate);
                         break;
                     case PipelineType.DistributionLine:
-                        dataFieldPages[0].SetField("LeakageLiterPerHourDistributionLine", str);
+                        dataFieldPages[0].SetField("LeakageLiterPerHourDistributionLine", strLeakageRate);
                         break;
                     case PipelineType.Both:
-                        dataFieldPages[0].SetField("LeakageLiterPerHourBothLines", str);
+                        dataFieldPages[0].SetField("LeakageLiterPerHourBothLines", strLeakageRate);
                         break;
                 }
             }
@@ -246,22 +246,22 @@ namespace Obbera.Modul.Measurement
         /// field "Serviceability&lt;prefix&gt;" is set whenever a serviceability is known, even
         /// without a pipeline type.
         /// </summary>
-        private void SetServiceabiltyFields(Serviceability m_iServiceability, PipelineType pipeType, ref FieldList[] dataFieldPages)
+        private void SetServiceabiltyFields(Serviceability serviceability, PipelineType pipeType, ref FieldList[] dataFieldPages)
         {
-            string str = GetPipeLineTypeString(pipeType);
-            string str2 = GetServiceAbilityStringPrefix(m_iServiceability);
+            string strPipelineType = GetPipeLineTypeString(pipeType);
+            string strServiceability = GetServiceAbilityStringPrefix(serviceability);
             // An unknown serviceability sets nothing, not even the reset of the line boxes.
-            if (str2 != string.Empty)
+            if (strServiceability != string.Empty)
             {
-                if (str != string.Empty)
+                if (strPipelineType != string.Empty)
                 {
-                    dataFieldPages[0].SetField("ServiceabilityTwelveMonths" + str, "0");
-                    dataFieldPages[0].SetField("ServiceabilityFourWeeks" + str, "0");
-                    dataFieldPages[0].SetField("ServiceabilityNone" + str, "0");
-                    dataFieldPages[0].SetField("ServiceabilityFull" + str, "0");
-                    dataFieldPages[0].SetField("Serviceability" + str2 + str, "1");
+                    dataFieldPages[0].SetField("ServiceabilityTwelveMonths" + strPipelineType, "0");
+                    dataFieldPages[0].SetField("ServiceabilityFourWeeks" + strPipelineType, "0");
+                    dataFieldPages[0].SetField("ServiceabilityNone" + strPipelineType, "0");
+                    dataFieldPages[0].SetField("ServiceabilityFull" + strPipelineType, "0");
+                    dataFieldPages[0].SetField("Serviceability" + strServiceability + strPipelineType, "1");
                 }
-                dataFieldPages[0].SetField("Serviceability" + str2, "1");
+                dataFieldPages[0].SetField("Serviceability" + strServiceability, "1");
             }
         }
 
@@ -294,10 +294,10 @@ namespace Obbera.Modul.Measurement
         /// Returns the field-name part for a serviceability. OneYear and OneYearManual both map to
         /// "TwelveMonths", so the report does not tell them apart.
         /// </summary>
-        private string GetServiceAbilityStringPrefix(Serviceability m_iServiceability)
+        private string GetServiceAbilityStringPrefix(Serviceability serviceability)
         {
             string result;
-            switch (m_iServiceability)
+            switch (serviceability)
             {
                 case Serviceability.Full:
                     result = "Full";
@@ -342,9 +342,9 @@ namespace Obbera.Modul.Measurement
             // The check for template updates comes before the selection dialog, so that the dialog
             // offers the current template list.
             CheckForReportTemplateUpdates();
-            SelectReportTemplateDialog strd = new SelectReportTemplateDialog(this.m_rm, this.m_database, this.m_programType);
-            strd.SelectedType = m_iType.ToString();
-            if (strd.ShowDialog() != DialogResult.OK)
+            SelectReportTemplateDialog selectReportTemplateDialog = new SelectReportTemplateDialog(this.m_rm, this.m_database, this.m_programType);
+            selectReportTemplateDialog.SelectedType = m_iType.ToString();
+            if (selectReportTemplateDialog.ShowDialog() != DialogResult.OK)
             {
                 return;
             }
@@ -356,21 +356,21 @@ namespace Obbera.Modul.Measurement
                 dbm = new Obbera.DB.Measurement(m_database);
                 dbm.UpdateRemark(m_strActualMeasurementID, m_textRemark.Text);
             }
-            FieldList dataFieldList;
-            Obbera.DB.Measurement dataFieldList2;
+            FieldList fieldListInputs;
+            Obbera.DB.Measurement dbMeasurement;
             // The entry fields are stored as application data of m_strUsedMeasurementID before the
             // report reads its fields.
             if (m_entryInputFields != null)
             {
-                dataFieldList = new FieldList();
-                m_entryInputFields.Read(dataFieldList);
-                dataFieldList2 = new Obbera.DB.Measurement(m_database);
-                dataFieldList2.SetApplicationData(m_strUsedMeasurementID, dataFieldList);
+                fieldListInputs = new FieldList();
+                m_entryInputFields.Read(fieldListInputs);
+                dbMeasurement = new Obbera.DB.Measurement(m_database);
+                dbMeasurement.SetApplicationData(m_strUsedMeasurementID, fieldListInputs);
             }
             // Falls back to the general template "MeasureData.0" when no template exists for the
             // chosen type. The export is only cancelled with an error when that one is missing
             // too.
-            string reportID = "MeasureData." + strd.SelectedType;
+            string reportID = "MeasureData." + selectReportTemplateDialog.SelectedType;
             Obbera.DB.Report dbreport = new Obbera.DB.Report(m_database);
             if (!dbreport.IsTemplateAvailable(reportID))
             {
@@ -418,7 +418,7 @@ namespace Obbera.Modul.Measurement
             }
             // The selected type was set from m_iType.ToString() and chosen from the template
             // dialog, so it is expected to parse as an int. A non-numeric value throws here.
-            pdfWriter.SavePDF(this.GetAllFields(int.Parse(strd.SelectedType)), dataTable, dialogSave.FileName);
+            pdfWriter.SavePDF(this.GetAllFields(int.Parse(selectReportTemplateDialog.SelectedType)), dataTable, dialogSave.FileName);
             // Only this program type stores templates that gained new fields back to the database.
             if (report.NewFieldsFound && this.m_programType == ProgramType.ObberaEasyKomfortEx)
             {
@@ -500,30 +500,30 @@ namespace Obbera.Modul.Measurement
             System.IO.FileInfo file = new System.IO.FileInfo(dialogSave.FileName);
             // The file format is chosen from the extension typed or kept by the user, not from
             // FilterIndex. An unknown extension shows an error and writes no file.
-            string ex = file.Extension.ToUpper();
+            string strExtension = file.Extension.ToUpper();
             Bitmap image = m_graph.GetBitmap(true);
             if (image == null)
             {
                 Error.showError(m_modulPanel, m_rm, ErrorID.ERR_CANNOT_SAVE_GRAPH);
                 return;
             }
-            if (ex == ".BMP")
+            if (strExtension == ".BMP")
             {
                 image.Save(dialogSave.FileName, ImageFormat.Bmp);
             }
-            else if (ex == ".GIF")
+            else if (strExtension == ".GIF")
             {
                 image.Save(dialogSave.FileName, ImageFormat.Gif);
             }
-            else if (ex == ".JPG" || ex == ".JPEG")
+            else if (strExtension == ".JPG" || strExtension == ".JPEG")
             {
                 image.Save(dialogSave.FileName, ImageFormat.Jpeg);
             }
-            else if (ex == ".PNG")
+            else if (strExtension == ".PNG")
             {
                 image.Save(dialogSave.FileName, ImageFormat.Png);
             }
-            else if (ex == ".PDF")
+            else if (strExtension == ".PDF")
             { // Abfrage muss am Ende
                 float fMargin = 30.0F;
                 Infragistics.Documents.Reports.Report.Report report = new Infragistics.Documents.Reports.Report.Report();
@@ -577,9 +577,9 @@ namespace Obbera.Modul.Measurement
                 {
                     fShiftY = (fDefaultHeight - fScaledHeight) / 2.0F;
                 }
-                Infragistics.Documents.Reports.Report.IImage image2 = allPage.AddImage(pdfimage, fShiftX, fShiftY);
-                image2.Width = new FixedWidth(fScaledWidth);
-                image2.Height = new FixedHeight(fScaledHeight);
+                Infragistics.Documents.Reports.Report.IImage pageImage = allPage.AddImage(pdfimage, fShiftX, fShiftY);
+                pageImage.Width = new FixedWidth(fScaledWidth);
+                pageImage.Height = new FixedHeight(fScaledHeight);
                 report.Publish(dialogSave.FileName, Infragistics.Documents.Reports.Report.FileFormat.PDF);
             }
             else
@@ -634,34 +634,30 @@ namespace Obbera.Modul.Measurement
             RectangleF margins = ev.MarginBounds;
             // Each ratio is bitmap pixels per unit of the printable area. Dividing both sides by
             // the larger ratio fits the whole image while keeping its aspect ratio.
-            float xRatioA = memoryImage.Width / margins.Width;
-            float yRatioA = memoryImage.Height / margins.Height;
+            float xRatio = memoryImage.Width / margins.Width;
+            float yRatio = memoryImage.Height / margins.Height;
             // A taller image is fitted to the height and centred across. For example, a 1000x2000
             // image in a 500x800 area gives xRatio 2 and yRatio 2.5, so it is drawn at 400x800
             // with (500 - 400) / 2 = 50 of space on the left.
-            if (yRatioA > xRatioA)
+            if (yRatio > xRatio)
             {
-                {
-                    float margin = ((memoryImage.Width / xRatioA - memoryImage.Width / yRatioA) / 2);
-                    RectangleF rectImage = new RectangleF(
-                        margins.X + margin, margins.Y,
-                        memoryImage.Width / yRatioA, memoryImage.Height / yRatioA
-                    );
-                    g.DrawImage(memoryImage, rectImage);
-                }
+                float margin = ((memoryImage.Width / xRatio - memoryImage.Width / yRatio) / 2);
+                RectangleF rectImage = new RectangleF(
+                    margins.X + margin, margins.Y,
+                    memoryImage.Width / yRatio, memoryImage.Height / yRatio
+                );
+                g.DrawImage(memoryImage, rectImage);
             }
             else
             {
-                {
-                    // A wider image is fitted to the width, and the leftover height is split
-                    // evenly above and below.
-                    float margin = ((memoryImage.Height / yRatioA - memoryImage.Height / xRatioA) / 2);
-                    RectangleF rectImage = new RectangleF(
-                        margins.X, margins.Y + margin,
-                        memoryImage.Width / xRatioA, memoryImage.Height / xRatioA
-                    );
-                    g.DrawImage(memoryImage, rectImage);
-                }
+                // A wider image is fitted to the width, and the leftover height is split
+                // evenly above and below.
+                float margin = ((memoryImage.Height / yRatio - memoryImage.Height / xRatio) / 2);
+                RectangleF rectImage = new RectangleF(
+                    margins.X, margins.Y + margin,
+                    memoryImage.Width / xRatio, memoryImage.Height / xRatio
+                );
+                g.DrawImage(memoryImage, rectImage);
             }
             ev.HasMorePages = false;
         }
@@ -821,7 +817,7 @@ namespace Obbera.Modul.Measurement
                     ColorBand band = new ColorBand();
                     // The total score is shown on a 0–100 scale. For example, 64 points gives a
                     // band value of 0.64.
-                    band.Value = (float)punkteSum * 0.01f;
+                    band.Value = punkteSum * 0.01f;
                     band.Single = true;
                     band.Text = m_fieldsData.GetField("Heizungscheck.PunkteSummeText");
                     band.Labels = new string[] { "0", "25", "50", "75", "100" };
@@ -839,7 +835,7 @@ namespace Obbera.Modul.Measurement
                     punkteWaermeerzeuger = int.Parse(m_fieldsData.GetField("Heizungscheck.PunkteWaermeerzeuger"));
                     ColorBand bandwrm = new ColorBand();
                     // The heat-generator score is out of 48, so 36 points gives 0.75.
-                    bandwrm.Value = (float)punkteWaermeerzeuger / (float)48;
+                    bandwrm.Value = (float)punkteWaermeerzeuger / 48;
                     bandwrm.Single = true;
                     bandwrm.Text = m_fieldsData.GetField("Heizungscheck.PunkteWaermeerzeugerText");
                     bandwrm.Labels = new string[] { "0", "12", "24", "36", "48" }; //Punkte Wärmeerzeuger von 48
@@ -857,7 +853,7 @@ namespace Obbera.Modul.Measurement
                     punkteVerteilung = int.Parse(m_fieldsData.GetField("Heizungscheck.PunkteWaermeverteilung"));
                     ColorBand bandwrm = new ColorBand();
                     // The distribution score is out of 37, so 37 points gives 1.0.
-                    bandwrm.Value = (float)punkteVerteilung / (float)37;
+                    bandwrm.Value = (float)punkteVerteilung / 37;
                     bandwrm.Single = true;
                     bandwrm.Text = m_fieldsData.GetField("Heizungscheck.PunkteWaermeverteilungText");
                     bandwrm.Labels = new string[] { "0", "37" }; //Punkte Wärmeverteilung von 37
@@ -875,7 +871,7 @@ namespace Obbera.Modul.Measurement
                     punkteWaermeuebergabe = int.Parse(m_fieldsData.GetField("Heizungscheck.PunkteWaermeuebergabe"));
                     ColorBand bandwrm = new ColorBand();
                     // The heat-transfer score is out of 15, so 10 points gives about 0.67.
-                    bandwrm.Value = (float)punkteWaermeuebergabe / (float)15;
+                    bandwrm.Value = (float)punkteWaermeuebergabe / 15;
                     bandwrm.Single = true;
                     bandwrm.Text = m_fieldsData.GetField("Heizungscheck.PunkteWaermeuebergabeText");
                     bandwrm.Labels = new string[] { "0", "5", "10", "15" }; //Punkte Wärmeübergabe von 15
@@ -1002,7 +998,7 @@ namespace Obbera.Modul.Measurement
                                 // The combined mean is the sum divided by the number of values and
                                 // is shown with one decimal more than the channel precision. For
                                 // example, a sum of 30 over 4 values at precision 1 gives "7.50".
-                                dataRow[i] = (m_fRangesMean[i] / (float)m_iRangesCount[i]).ToString("F" + (m_iPrecision[i] + 1).ToString());
+                                dataRow[i] = (m_fRangesMean[i] / m_iRangesCount[i]).ToString("F" + (m_iPrecision[i] + 1).ToString());
                             }
                             else
                             {
@@ -1021,7 +1017,7 @@ namespace Obbera.Modul.Measurement
                             {
                                 // The summed deviation term is divided by the count and shown at
                                 // the channel precision.
-                                dataRow[i] = (m_fRangesStdDev[i] / (float)m_iRangesCount[i]).ToString("F" + m_iPrecision[i].ToString());
+                                dataRow[i] = (m_fRangesStdDev[i] / m_iRangesCount[i]).ToString("F" + m_iPrecision[i].ToString());
                             }
                             else
                             {

@@ -491,7 +491,7 @@ namespace Obbera.Modul.Measurement
                                 int duration = int.Parse(s);
                                 // Duration is stored in whole seconds; for example, 90 becomes 1
                                 // minute 30 seconds.
-                                m_duration = TimeSpan.FromSeconds((double)duration);
+                                m_duration = TimeSpan.FromSeconds(duration);
                                 s = String.Empty;
                             }
                             else if (reader.Name.Equals("Unit"))

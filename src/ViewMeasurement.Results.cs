@@ -376,7 +376,7 @@ namespace Obbera.Modul.Measurement
 			string					strValue;
 			for (l = 0; l < dataTable.Rows.Count; l ++)
 			{
-				row = (DataRow)dataTable.Rows[l];
+				row = dataTable.Rows[l];
 				for (m = 1; m < dataTable.Columns.Count; m ++)
 				{
 					// Field names use the fixed labels (bLocalNames is false), for example
@@ -390,8 +390,6 @@ namespace Obbera.Modul.Measurement
 
 		private void OnSelectedTabChanged(object sender, Infragistics.Win.UltraWinTabControl.SelectedTabChangedEventArgs e)
 		{
-			UltraTab previousTab = e.PreviousSelectedTab;
-			UltraTab measurementTab = m_tabControlData.Tabs["Table"];
 			if (e.Tab == m_tabControlData.Tabs["Table"])
 			{
 				m_listData.BeginUpdate();
